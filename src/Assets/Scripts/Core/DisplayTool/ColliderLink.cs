@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ColliderLink : MonoBehaviour
+{
+    //参照另一个对象
+    public Transform m_LinkObject;
+}
