@@ -173,7 +173,7 @@ public class BasePopUp : MonoBehaviour
                             {
                                 case BasePageManager.AssetType.Texture2D:
                                 case BasePageManager.AssetType.Sprite:
-                                    t.wrapMode = asset.warpMode == BasePageManager.AssetWrapMode.Repeat ? TextureWrapMode.Repeat : TextureWrapMode.Clamp;
+                                    t.wrapMode = asset.warpMode == BasePageManager.Wrap.Repeat ? TextureWrapMode.Repeat : TextureWrapMode.Clamp;
                                     t.filterMode = FilterMode.Bilinear;
                                     loadedTexture2D[asset.path] = t;
                                     if (asset.type == BasePageManager.AssetType.Sprite)

@@ -1,6 +1,4 @@
-using Common;
 using DG.Tweening;
-using GoogleMobileAds.Api;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
