@@ -6,21 +6,21 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public static class Scenes
+public static partial class Scenes
 {
     static readonly List<GameObject> s_Roots = new List<GameObject>();
 
     public static void Build(string scene)
     {
         s_Roots.Clear();
-        switch (scene)
+        // one function per scene, named as the scene (host/Scenes*.cs)
+        var build = typeof(Scenes).GetMethod(scene, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+        if (build == null)
         {
-            case "Launch": Launch(); break;
-            case "HomePage": HomePage(); break;
-            default:
-                Console.WriteLine("[host] no scene is built for " + scene);
-                return;
+            Console.WriteLine("[host] no scene is built for " + scene);
+            return;
         }
+        build.Invoke(null, null);
         foreach (GameObject root in s_Roots) root.SetActive(true);
     }
 
