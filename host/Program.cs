@@ -31,8 +31,9 @@ public static class Program
 ///   drag PATH to PATH2 [STEPS]   the same, to the screen position of another object
 ///   key KEYCODE             press and release a key (e.g. Escape) over two frames
 ///   mouse X Y down|up       move the mouse to a screen pixel, with the button held or not, for one frame
+///   tap PATH                mouse down on the screen place of a (world) object for one frame, then up for one frame
 ///   look PATH               print whether the object is shown, where, its scale, colour and text
-/// Paths are GameObject paths from a scene root, e.g. /Canvas/BtnReset or /ConfirmPopUp(Clone)/Container/Yes.
+/// Paths are GameObject paths from a scene root, e.g. /Canvas/BtnReset or /Canvas/ConfirmPopUp(Clone)/Container/Yes.
 /// </summary>
 public class GameHost
 {
@@ -136,6 +137,13 @@ public class GameHost
                 Input.SetMouse(new Vector3(float.Parse(a[1]), float.Parse(a[2]), 0), a[3] == "down");
                 Engine.Step();
                 break;
+            case "tap":
+                Vector2 at = EventSystem.ScreenPosition(Find(a[1]));
+                Input.SetMouse(at, true);
+                Engine.Step();
+                Input.SetMouse(at, false);
+                Engine.Step();
+                break;
             case "look":
                 Look(a[1]);
                 break;
@@ -152,7 +160,7 @@ public class GameHost
         var ui = go.GetComponent<UnityEngine.UI.Graphic>();
         string text = go.GetComponentInChildren<UnityEngine.UI.Text>()?.text;
         Console.WriteLine("[look] " + path + ": shown at " + EventSystem.ScreenPosition(go) + " scale " + go.transform.localScale
-            + (ui != null ? " alpha " + ui.color.a.ToString("0.00") : "") + (string.IsNullOrEmpty(text) ? "" : " text \"" + text + "\""));
+            + (ui != null ? " alpha " + ui.color.a.ToString("0.00") : "") + (go.GetComponent<SpriteRenderer>()?.sprite != null ? " sprite " + go.GetComponent<SpriteRenderer>().sprite.name : "") + (string.IsNullOrEmpty(text) ? "" : " text \"" + text + "\""));
     }
 
     public static GameObject Find(string path)

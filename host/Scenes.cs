@@ -118,7 +118,7 @@ public static partial class Scenes
         Touch(home.btnStore, home.btnStore.gameObject.AddComponent<CommUIButtonController>(), "OnClickStore");
         home.btnPlay = Ui<RawImage>("BtnPlay", canvas, 0, -200);
         Touch(home.btnPlay, home, "OnClickPlay");
-        Ui<Particle2DUGUI>("Particle", home.btnPlay.transform);
+        Ui<Particle2DUGUI>("Particle", home.btnPlay.transform).gameObject.AddComponent<ParticleSystem>();
         home.btnArrow = Ui<RawImage>("BtnArrow", canvas, 120, -200);
     }
 }

@@ -89,6 +89,7 @@ public class ImageFrameAnim : MonoBehaviour
                         Vector2.one * 0.5f, 100f);
                     t.name = m_FramesPath[index];
                     index++;
+                    m_IsLoad = index >= m_FramesPath.Length;
                 }
                 else
                 {
@@ -97,7 +98,6 @@ public class ImageFrameAnim : MonoBehaviour
             });
 
         }
-        m_IsLoad = true;
         yield return new WaitForEndOfFrame();
     }
 }

@@ -158,6 +158,8 @@ namespace UnityEngine
                 return m_Transform;
             }
             if (type == typeof(Transform)) return m_Transform;
+            // a UI Graphic requires a RectTransform: Unity adds it with the component
+            if (typeof(UI.Graphic).IsAssignableFrom(type) && !(m_Transform is RectTransform)) ReplaceTransform(new RectTransform());
             Component c = (Component)Activator.CreateInstance(type);
             c.m_GameObject = this;
             m_Components.Add(c);
@@ -364,6 +366,9 @@ namespace UnityEngine
 
         public static void print(object message) { Debug.Log(message); }
     }
+
+    /// <summary>A data asset (the game's own data classes derive from it); plain object here.</summary>
+    public class ScriptableObject : Object { }
 
     public class Transform : Component, IEnumerable
     {

@@ -207,7 +207,8 @@ namespace UnityEngine
                     MethodInfo m = Component.FindMessageMethod(b.GetType(), inv.Key, null);
                     if (m != null && b.gameObject.activeInHierarchy) m.Invoke(b, null);
                 }
-                foreach (Coroutine c in b.m_Coroutines.ToArray())
+                // waits that end in the same frame resume in the order they began, as Unity's delayed-call queue does
+                foreach (Coroutine c in b.m_Coroutines.OrderBy(w => w.m_WaitSeq).ToArray())
                     if (!c.m_Done && !c.m_AtEndOfFrame && c.Ready()) c.Step();
             }
 
@@ -300,6 +301,8 @@ namespace UnityEngine
         float m_WaitUntil;
         int m_WaitFrame;
         internal bool m_Done, m_AtEndOfFrame;
+        internal long m_WaitSeq;
+        static long s_WaitSeq;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -351,6 +354,7 @@ namespace UnityEngine
                 object y = top.Current;
                 m_WaitFrame = Time.frameCount;
                 m_Wait = y;
+                m_WaitSeq = ++s_WaitSeq;
                 if (y is IEnumerator nested && !(y is CustomYieldInstruction))
                 {
                     m_Stack.Push(nested);

@@ -101,6 +101,26 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current;
 
+        void OnEnable() { current = this; }
+
+        /// <summary>Whether the mouse is over an enabled UI Graphic that takes raycasts (its rect on the screen through Camera.main).</summary>
+        public bool IsPointerOverGameObject()
+        {
+            Vector2 p = Input.mousePosition;
+            Camera cam = Camera.main;
+            foreach (UI.Graphic g in Object.FindObjectsOfType<UI.Graphic>())
+            {
+                if (!g.enabled || !g.raycastTarget || g.rectTransform == null || g.GetComponentInParent<Canvas>() == null) continue;
+                Rect r = g.rectTransform.rect;
+                Vector3 a = g.transform.TransformPoint(new Vector3(r.x, r.y, 0));
+                Vector3 b = g.transform.TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0));
+                if (cam != null) { a = cam.WorldToScreenPoint(a); b = cam.WorldToScreenPoint(b); }
+                if (p.x < Math.Min(a.x, b.x) || p.x > Math.Max(a.x, b.x) || p.y < Math.Min(a.y, b.y) || p.y > Math.Max(a.y, b.y)) continue;
+                if (Hit(g.gameObject, p)) return true;
+            }
+            return false;
+        }
+
         static GameObject Handler<T>(GameObject go)
         {
             for (Transform t = go.transform; t != null; t = t.parent)

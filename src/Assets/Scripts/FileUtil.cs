@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -11,5 +12,18 @@ public static class FileUtil
     public static string streamingAssetPath
     {
         get { return "file://" + Application.streamingAssetsPath + "/"; }
+    }
+
+    /// <summary>
+    /// 读取 persistentDataPath 下保存的文件（如 SaveToPng 保存的图片），没有该文件时返回 null
+    /// </summary>
+    public static byte[] LoadFile(string fileName)
+    {
+        string path = Path.Combine(Application.persistentDataPath, fileName);
+        if (!File.Exists(path))
+        {
+            return null;
+        }
+        return File.ReadAllBytes(path);
     }
 }

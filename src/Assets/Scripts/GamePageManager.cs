@@ -151,7 +151,7 @@ public abstract class GamePageManager : BasePageManager {
 		}
 	}
 
-	public void SetSounds( string[] snd ) 
+	public void SetSounds( params string[] snd ) 
 	{
 		SetSounds(snd, 3, "default");
 	}

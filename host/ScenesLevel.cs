@@ -1,0 +1,52 @@
+// The level scenes, as far as the parts every level shares: camera, Canvas, event system, the dialog panel (DialogManager) and the talk
+// bubbles (TalkUIController). A level's own page manager, views and tools come with its level; until then the scene gets the page
+// manager a test names.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    /// <summary>The page manager a level scene is built with while the level's own is not in the build (a test sets it); null: none.</summary>
+    public static Type levelPageManager;
+
+    static void Level_RepairGuitar() { Level("Level_RepairGuitar"); }
+
+    static void Level_Party() { Level("Level_Party"); }
+
+    static void Level_Spa() { Level("Level_Spa"); }
+
+    static void Level(string scene)
+    {
+        Transform canvas = Common();
+
+        // DialogManager: bubbles, names, contents and head icons of both sides are siblings (a LEFT line mirrors the right bubble)
+        DialogManager dialog = Obj("Dialog", canvas, true).AddComponent<DialogManager>();
+        dialog.transform.localPosition = new Vector3(0, -230, 0);
+        dialog.m_ContentLeftBg = Ui<Image>("ContentLeftBg", dialog.transform, -40, 0).rectTransform;
+        dialog.m_ContentRightBg = Ui<Image>("ContentRightBg", dialog.transform, 40, 0).rectTransform;
+        dialog.m_LeftHeadIcon = Ui<Image>("LeftHeadIcon", dialog.transform, -430, 20).rectTransform;
+        dialog.m_RightHeadIcon = Ui<Image>("RightHeadIcon", dialog.transform, 430, 20).rectTransform;
+        dialog.m_LeftNameTxt = Ui<Text>("LeftNameTxt", dialog.transform, -307, 165).rectTransform;
+        dialog.m_RightNameTxt = Ui<Text>("RightNameTxt", dialog.transform, 307, 168).rectTransform;
+        dialog.m_LeftContentTxt = Ui<Text>("LeftContentTxt", dialog.transform, -40, 0).rectTransform;
+        dialog.m_RightContentTxt = Ui<Text>("RightContentTxt", dialog.transform, 40, 0).rectTransform;
+        Button next = Ui<Button>("BtnNext", dialog.transform, 480, -80);
+        next.gameObject.AddComponent<Image>();
+        next.onClick.AddPersistentCall(dialog, "OnClickNext");
+        dialog.m_BtnNext = (RectTransform)next.transform;
+
+        // the talk bubbles of the story controllers, shown by them
+        TalkUIController talk = Obj("TalkUI", canvas, true).AddComponent<TalkUIController>();
+        talk.leftTalk = Ui<Image>("LeftTalk", talk.transform, -250, 150);
+        talk.rightTalk = Ui<Image>("RightTalk", talk.transform, 250, 150);
+        Button talkNext = Ui<Button>("BtnNext", talk.transform, 480, -300);
+        talkNext.gameObject.AddComponent<Image>();
+        talkNext.onClick.AddPersistentCall(talk, "OnClickNext");
+        talk.btnNext = talkNext.transform;
+        talk.gameObject.SetActive(false);
+
+        if (levelPageManager != null) Obj(levelPageManager.Name).AddComponent(levelPageManager);
+        else Console.WriteLine("[host] " + scene + ": its page manager is not in the build yet");
+    }
+}
