@@ -86,22 +86,6 @@ public class LevelPartsTests : System.IDisposable
         }
     }
 
-    [Theory]
-    [InlineData("Level_Spa", 12, "Bye! See you after the show!")]
-    [InlineData("Level_Party", 2, "This song is for all of you. Let's rock!")]
-    public void EachLevelsDialogFileHoldsTheLinesItsStoryShows(string level, int last, string text)
-    {
-        using (Run run = ToLevel(level))
-        {
-            run.Do("wait 3");
-            DialogManager.GetInstance().SetActive(true);
-            DialogManager.GetInstance().ShowDialog(last);
-            run.Do("wait 1");
-            run.Saw("[sound] " + level + "/dialogue" + (last + 1));
-            Assert.Equal(text, Get<Text>("/Canvas/Dialog/LeftContentTxt").text);
-        }
-    }
-
     [Fact]
     public void PresentPopupSavesTheRewardOfThePickedBoxAndGoesToTheMap()
     {

@@ -32,6 +32,23 @@ public class Run : IDisposable
         return Do("wait 8");
     }
 
+    /// <summary>Camera, event system and the "Canvas" root (UI pixels, 0.01 world units each) that every scene has, for the tests
+    /// that build a level's objects themselves. Screen (568, 384) is world (0, 0); 100 px a unit.</summary>
+    public static Transform Bench()
+    {
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 0, -10);
+        cam.AddComponent<Camera>();
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<RectTransform>();
+        canvas.tag = "Canvas";
+        canvas.AddComponent<Canvas>().worldCamera = cam.GetComponent<Camera>();
+        canvas.transform.localScale = new Vector3(0.01f, 0.01f, 1);
+        return canvas.transform;
+    }
+
     public void Saw(string text) { Assert.Contains(text, output); }
     public void NotSaw(string text) { Assert.DoesNotContain(text, output); }
 

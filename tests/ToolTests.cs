@@ -11,21 +11,7 @@ using Xunit;
 /// </summary>
 public class ToolTests
 {
-    // camera, "Canvas" (UI pixels, 0.01 units each) and event system, as every scene has
-    static Transform Bench()
-    {
-        GameObject cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        cam.AddComponent<Camera>();
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        GameObject canvas = new GameObject("Canvas");
-        canvas.AddComponent<RectTransform>();
-        canvas.tag = "Canvas";
-        canvas.AddComponent<Canvas>();
-        canvas.transform.localScale = new Vector3(0.01f, 0.01f, 1);
-        return canvas.transform;
-    }
+    static Transform Bench() { return Run.Bench(); }
 
     // a toolbar tool (Image, UGUIDrag with its tip at the centre, the tool script), built inactive: activate when its fields are set
     static T UiTool<T>(Transform canvas, string name, float x) where T : BaseTool

@@ -10,21 +10,7 @@ using Xunit;
 /// </summary>
 public class WidgetTests
 {
-    // Camera, event system and the "Canvas" root (UI pixels, 0.01 world units each), as every scene has them.
-    static Transform Canvas()
-    {
-        GameObject cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        cam.AddComponent<Camera>().orthographicSize = 3.84f;
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        GameObject canvas = new GameObject("Canvas");
-        canvas.AddComponent<RectTransform>();
-        canvas.tag = "Canvas";
-        canvas.AddComponent<Canvas>().worldCamera = cam.GetComponent<Camera>();
-        canvas.transform.localScale = new Vector3(0.01f, 0.01f, 1);
-        return canvas.transform;
-    }
+    static Transform Canvas() { return Run.Bench(); }
 
     static GameObject Ui(string name, Transform parent, float x = 0)
     {
