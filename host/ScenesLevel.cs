@@ -18,6 +18,14 @@ public static partial class Scenes
 
     static void Level(string scene)
     {
+        LevelCommon();
+        if (levelPageManager != null) Obj(levelPageManager.Name).AddComponent(levelPageManager);
+        else Console.WriteLine("[host] " + scene + ": its page manager is not in the build yet");
+    }
+
+    /// <summary>What every level scene holds: camera, Canvas, event system, the dialog panel and the talk bubbles. Returns the Canvas.</summary>
+    static Transform LevelCommon()
+    {
         Transform canvas = Common();
 
         // DialogManager: bubbles, names, contents and head icons of both sides are siblings (a LEFT line mirrors the right bubble)
@@ -45,8 +53,6 @@ public static partial class Scenes
         talkNext.onClick.AddPersistentCall(talk, "OnClickNext");
         talk.btnNext = talkNext.transform;
         talk.gameObject.SetActive(false);
-
-        if (levelPageManager != null) Obj(levelPageManager.Name).AddComponent(levelPageManager);
-        else Console.WriteLine("[host] " + scene + ": its page manager is not in the build yet");
+        return canvas;
     }
 }
