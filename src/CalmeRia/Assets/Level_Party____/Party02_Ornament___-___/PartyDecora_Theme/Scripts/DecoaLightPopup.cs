@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using UnityEngine.UI;
-using Framework.Hiding;
 
 
 public class DecoaLightPopup : BasePopUp
