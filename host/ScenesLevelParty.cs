@@ -1,0 +1,235 @@
+// Level 4, the party (stage decoration): what PartyDecoaManager and its UI, view and story controllers read, the first bar's tools wired
+// to the view, the second bar's icon bars, the popup openers on buttons, and the floor paint popup (a scene popup, built inactive).
+using System.Collections.Generic;
+using Spine;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    static SpriteRenderer PartySprite(string name, Transform parent, float x = 0, float y = 0)
+    {
+        GameObject go = Obj(name, parent);
+        go.transform.localPosition = new Vector3(x, y, 0);
+        return go.AddComponent<SpriteRenderer>();
+    }
+
+    static BoxCollider2D PartyBox(Component c, float w, float h)
+    {
+        BoxCollider2D box = c.gameObject.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(w, h);
+        return box;
+    }
+
+    static Button PartyButton(string name, Transform parent, float x, float y, Object target, string method, object arg = null)
+    {
+        Button b = Ui<Button>(name, parent, x, y);
+        b.gameObject.AddComponent<Image>();
+        b.onClick.AddPersistentCall(target, method, arg);
+        return b;
+    }
+
+    // a button whose handler takes the button itself (its GameObject, or its Transform as a popup's scale centre)
+    static Button PartySelf(Button b)
+    {
+        b.onClick.m_PersistentCalls[0].argument = b.gameObject;
+        return b;
+    }
+
+    // a bar of icons (ToolIconButton + Button), icon i calls method(i + first) or, with first < 0, method(the icon)
+    static RectTransform PartyIcons(string name, Transform parent, int count, Object target, string method, int first = 0)
+    {
+        RectTransform bar = Ui<RectTransform>(name, parent);
+        bar.sizeDelta = new Vector2(150, 400);
+        for (int i = 0; i < count; i++)
+        {
+            Button b = PartyButton("Item_" + i, bar, 0, 150 - 100 * i, target, method, i + first);
+            if (first < 0) PartySelf(b);
+            b.gameObject.AddComponent<ToolIconButton>();
+        }
+        return bar;
+    }
+
+    static CollisionTriggerTool PartyTool(string name, Transform bar, float y, Collider2D target, PartyDecoaViewController view, string hover)
+    {
+        Image img = Ui<Image>(name, bar, 0, y);
+        img.gameObject.AddComponent<UGUIDrag>();
+        CollisionTriggerTool tool = img.gameObject.AddComponent<CollisionTriggerTool>();
+        tool.tool_default_Image = img;
+        tool.colliders = new[] { target };
+        tool.onHoverCollisionsEvt.AddPersistentCall(view, hover, tool);
+        return tool;
+    }
+
+    static ParticleSystem PartyParticle(Transform parent) { return Obj("Particle", parent).AddComponent<ParticleSystem>(); }
+
+    static void Level_Party()
+    {
+        Transform canvas = LevelCommon();
+        PartyDecoaManager page = Obj("PartyDecoaManager").AddComponent<PartyDecoaManager>();
+        page.preLoadTextures = MapStreamingSprites("Level_Party/bg0.jpg", "Level_Party/remote.png");
+        page.levelfinishParticle = PartyParticle(page.transform);
+        page.togetherParticle = PartyParticle(page.transform);
+        page.quanpingParticle = PartyParticle(page.transform);
+        page.quanpingsmallParticle = PartyParticle(page.transform);
+
+        // the view: the dark stage with the remote control (scene 1), then the lit stage with its decorations (scene 2)
+        PartyDecoaViewController view = Obj("View").AddComponent<PartyDecoaViewController>();
+        page.viewController = view;
+        Transform stage = view.m_Container = Obj("Container", view.transform).transform;
+        view.m_Bg = PartySprite("Bg", stage);
+        BoxCollider2D bgTarget = PartyBox(view.m_Bg, 11.36f, 7.68f);
+        view.m_BgMask = PartySprite("BgMask", stage);
+        view.m_BgMask.color = new Color(0, 0, 0, 0.8f);
+        view.m_LightL = Obj("LightL", stage).transform;
+        view.m_LightR = Obj("LightR", stage).transform;
+        PartySprite("Sprite", view.m_LightL, -3, 2).color = PartySprite("Sprite", view.m_LightR, 3, 2).color = new Color(1, 1, 1, 0);
+        view.m_Scene1 = Obj("Scene1", stage).transform;
+        SpriteRenderer remote = PartySprite("Remote", view.m_Scene1, 1.11f, -8);
+        view.m_RemoteConttrol = remote.transform;
+        PartyBox(remote, 2, 2);
+        remote.gameObject.AddComponent<Button>().onClick.AddPersistentCall(view, "OnClickRemoteControl");
+        Transform scene2 = view.m_Scene2 = Obj("Scene2", stage).transform;
+        scene2.gameObject.SetActive(false);
+        BoxCollider2D lightTarget = PartyBox(Obj("LightSpot", scene2).transform, 4, 2);
+        lightTarget.transform.localPosition = new Vector3(0, 2.5f, 0);
+        view.m_Decorate1 = Obj("Balloons", scene2).transform;
+        view.m_Decorate2 = Obj("Drum", scene2).transform;
+        view.m_Decorate1.localPosition = new Vector3(-3.5f, 0.5f, 0);
+        view.m_Decorate2.localPosition = new Vector3(0, -2, 0);
+        foreach (Transform d in new[] { view.m_Decorate1, view.m_Decorate2 }) PartyParticle(PartySprite("Sprite", d).transform);
+        SpriteRenderer light = PartySprite("DecorateLight", scene2);
+        light.gameObject.AddComponent<SpriteFrameAnim>().MainSprite = light;
+        light.gameObject.SetActive(false);
+        view.m_DecorateLight = light.transform;
+        BoxCollider2D grainTarget = PartyBox(Obj("GrainSpot", scene2).transform, 2, 3);
+        grainTarget.transform.localPosition = new Vector3(3.5f, 0.5f, 0);
+        view.m_Grains = new Transform[2];
+        view.m_GrainMat = new Material[3];
+        for (int i = 0; i < 3; i++) view.m_GrainMat[i] = new Material(Shader.Find("Particles/Additive")) { name = "Grain" + i };
+        for (int i = 0; i < 2; i++)
+        {
+            view.m_Grains[i] = Obj("Grain" + i, scene2).transform;
+            view.m_Grains[i].localPosition = new Vector3(i * 7 - 3.5f, 3.5f, 0);
+            GameObject ps = Obj("ParticleSystem", view.m_Grains[i]);
+            ps.AddComponent<ParticleSystem>();
+            ps.AddComponent<ParticleSystemRenderer>();
+            view.m_Grains[i].gameObject.SetActive(false);
+        }
+        view.m_Basket = Obj("Basket", scene2).transform;
+        view.m_Basket.gameObject.AddComponent<Animator>();
+        view.m_Star = Obj("Star", scene2).transform;
+        PartyParticle(view.m_Star);
+        view.m_Star.gameObject.SetActive(false);
+        view.bgColorSprite = PartySprite("FloorColor", scene2, 0, -3);
+        PartyParticle(view.bgColorSprite.transform);
+        view.bgPaintSprite = PartySprite("FloorPaint", scene2, 0, -3);
+        view.m_DeskMesh = PartySprite("DeskMesh", scene2, 0, -3);
+        view.m_DeskMesh.gameObject.SetActive(false);
+
+        // the UI: left bars, top buttons, the progress (check list) button and the popup openers on the right
+        PartyDecoaUIController ui = Ui<PartyDecoaUIController>("UI", canvas);
+        page.uiController = ui;
+        Transform left = Ui<RectTransform>("Left", ui.transform, -568).transform;
+        Transform top = Ui<RectTransform>("Top", ui.transform, 0, 384).transform;
+        Transform right = Ui<RectTransform>("Right", ui.transform, 568).transform;
+        ui.btnHome = Ui<RectTransform>("BtnHome", top, -480, 100);
+        Touch(ui.btnHome, ui.btnHome.gameObject.AddComponent<CommUIButtonController>(), "OnClickMapButton");
+        ui.btnStore = Ui<RectTransform>("BtnStore", top, -360, 100);
+        Touch(ui.btnStore, ui.btnStore.gameObject.AddComponent<CommUIButtonController>(), "OnClickStore");
+        ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -480, 100);
+        ui.btnProgress = Ui<RectTransform>("BtnProgress", right, 100, 250);
+        Touch(ui.btnProgress, ui, "ShowChecklistPopup").onTouchClick.m_PersistentCalls[0].argument = ui.btnProgress.gameObject;
+        ui.m_WhiteMask = Ui<Image>("WhiteMask", ui.transform);
+        ui.m_WhiteMask.gameObject.SetActive(false);
+        ui.firstBar = Ui<RectTransform>("FirstBar", left, -90);
+        Ui<Image>("Bg", ui.firstBar);
+        Collider2D[] targets = { bgTarget, lightTarget, PartyBox(view.m_Decorate1, 2, 3), PartyBox(view.m_Decorate2, 2, 3), grainTarget };
+        for (int i = 1; i <= 5; i++) PartyTool("Tool" + i, ui.firstBar, 300 - 100 * i, targets[i - 1], view, "OnTool" + i + "Hover");
+        CollisionTriggerTool tool2 = ui.firstBar.Find("Tool2").GetComponent<CollisionTriggerTool>();
+        tool2.onToolStart.AddPersistentCall(view, "OnTool2StartDrag", tool2);
+        tool2.onToolEnd.AddPersistentCall(view, "OnTool2EndDrag", tool2.GetComponent<UGUIDrag>());
+        ui.secondBar = Ui<RectTransform>("SecondBar", left, -120);
+        Ui<RectTransform>("Content", Ui<RectTransform>("Viewport", Ui<RectTransform>("ScrollBar", ui.secondBar).transform).transform);
+        PartyButton("BtnClose", ui.secondBar, 0, 260, ui, "HideSecondBar", true);
+        ui.m_LightIcons = PartyIcons("LightIcons", ui.transform, 3, view, "ChangeBg", 1);
+        ui.m_BalloonIcons = PartyIcons("BalloonIcons", ui.transform, 3, view, "ChangeBalloon");
+        ui.m_DurmIcons = PartyIcons("DrumIcons", ui.transform, 3, view, "ChangeDrum");
+        ui.m_GrainIcons = PartyIcons("GrainIcons", ui.transform, 3, view, "ChangeGrain");
+        PartySelf(PartyButton("BtnDecoaLight", right, -88, 150, ui, "ShowDecoaLightPopup"));
+        PartySelf(PartyButton("BtnBasket", right, -88, 50, ui, "ShowBasketPopup"));
+        PartySelf(PartyButton("BtnStar", right, -88, -50, view, "LoadStarPath"));
+
+        // the end story: the singer's skeleton with the guitar and drum slots, shown when the five steps are done
+        PartyDecoaStoryController story = Obj("Story", page.transform).AddComponent<PartyDecoaStoryController>();
+        story.gameObject.SetActive(false);
+        page.storyController = story;
+        story.preLoadTextures = StreamingTextures("Level_Party/endanim1.png", "Level_Party/endanim2.png");
+        story.m_EndAnimMat1 = new Material(Shader.Find("Unlit/Transparent"));
+        story.m_EndAnimMat2 = new Material(Shader.Find("Unlit/Transparent"));
+        story.m_StorySkAnimator = Obj("Vanessa", story.transform).AddComponent<SkeletonAnimation>();
+        Skeleton skeleton = story.m_StorySkAnimator.skeleton;
+        skeleton.Slots.Add(new Slot("guitar") { attachment = new RegionAttachment("guitar") { Width = 300, Height = 120 } });
+        var drums = new Dictionary<string, Attachment>();
+        for (int i = 0; i < 3; i++) drums["drum_" + i] = new RegionAttachment("drum_" + i);
+        skeleton.Skin["drum_0"] = drums;
+        skeleton.Slots.Add(new Slot("drum_0") { attachment = drums["drum_0"] });
+        Button skip = PartyButton("BtnSkip", canvas, 480, -300, view, "OnClickSkip");
+        skip.transform.localScale = Vector3.zero;
+        story.btnSkip = view.btnSkip = skip.transform;
+
+        PartyFloorPaint(canvas, right);
+    }
+
+    /// <summary>The floor paint popup: pens, stickers, floor colours and desk cloths on a second bar, a painting canvas over the floor.</summary>
+    static void PartyFloorPaint(Transform canvas, Transform right)
+    {
+        FloorPaintPopupController floor = Ui<FloorPaintPopupController>("FloorPaintPopup", canvas);
+        floor.mask = Ui<Image>("Mask", floor.transform);
+        floor.mask.color = new Color(0, 0, 0, 0.5f);
+        Transform box = floor.container = Ui<RectTransform>("Container", floor.transform);
+        floor.bg = Ui<Image>("Bg", box);
+        floor.bg.gameObject.layer = LayerMask.NameToLayer("UI");
+        PartyBox(floor.bg, 600, 400);
+        floor.m_Mesh = Ui<Image>("Mesh", box);
+        floor.m_Mesh.gameObject.SetActive(false);
+        floor.paintCanvas = Obj("Paint", box).AddComponent<RenderTexturePainter>();
+        floor.paintCanvas.transform.localScale = new Vector3(100, 100, 1);
+        floor.paintCanvas.paintType = RenderTexturePainter.PaintType.DrawLine;
+        floor.paintCanvas.canvasWidth = 600;
+        floor.paintCanvas.canvasHeight = 400;
+        floor.paintCanvas.penTex = Resources.Load<Texture2D>("Level_Party/DeskPaint/pen");
+        floor.stickerContainer = Obj("Stickers", box).transform;
+        floor.stickerContainer.localScale = new Vector3(100, 100, 1);
+        floor.stickerContainer.gameObject.layer = LayerMask.NameToLayer("DropLayer");
+        floor.maskMat = new Material(Shader.Find("Sprites/Default"));
+        floor.rect = Obj("Rect", box).transform;
+        Obj("TopLeft", floor.rect).transform.localPosition = new Vector3(-300, 200, 0);
+        Obj("BottomRight", floor.rect).transform.localPosition = new Vector3(300, -200, 0);
+        floor.screenShotCamera = Obj("ScreenShotCamera", floor.transform).AddComponent<Camera>();
+        floor.screenShotCamera.gameObject.SetActive(false);
+        floor.secondContent = Ui<RectTransform>("Content", box, 420);
+        floor.penIcons = PartyIcons("PenIcons", floor.transform, 3, floor, "ChangePenColor", -1);
+        floor.stickerIcons = PartyIcons("StickerIcons", floor.transform, 2, floor, "AddSticker", -1);
+        floor.bgColorIcons = Ui<RectTransform>("BgColorIcons", floor.transform);
+        floor.m_DeskMeshIcons = PartyIcons("DeskMeshIcons", floor.transform, 2, floor, "ChangeDeskMesh");
+        Color[] colors = { new Color(1, 0, 0, 1), new Color(0, 0, 1, 1), new Color(1, 1, 0, 1) };
+        for (int i = 0; i < 3; i++)
+        {
+            if (i > 0) Ui<Image>("Color", floor.penIcons.GetChild(i)).color = colors[i - 1];
+            if (i < 2) Ui<Image>("Icon", floor.stickerIcons.GetChild(i));
+            Toggle t = Ui<Toggle>("Item_" + i, floor.bgColorIcons, 0, 150 - 100 * i);
+            t.isOn = false;
+            t.graphic = Ui<Image>("Check", t.transform);
+            Ui<Image>("Color", t.transform).color = colors[i];
+            t.onValueChanged.AddPersistentCall(floor, "ChangeBgColor", t.gameObject);
+        }
+        RectTransform[] bars = { floor.penIcons, floor.stickerIcons, floor.bgColorIcons, floor.m_DeskMeshIcons };
+        for (int i = 0; i < 4; i++) PartyButton("Tab" + i, box, -420, 150 - 100 * i, floor, "ShowSecondBar", bars[i]);
+        PartyButton("BtnClear", box, 420, 300, floor, "Clear");
+        PartyButton("BtnClose", box, 500, 300, floor, "Close");
+        floor.gameObject.SetActive(false);
+        PartyButton("BtnFloorPaint", right, -88, -150, floor.gameObject, "SetActive", true);
+    }
+}
