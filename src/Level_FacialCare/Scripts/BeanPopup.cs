@@ -44,7 +44,7 @@ public class BeanPopup : BasePopUp
         mask.color = new Color(0, 0, 0, 0.5f);
 
         // 初始化内容面板的位置
-        if (animType == AnimType.WindowMove)
+        if (animType == AnimType.TopToCenter)
         {
             container.anchoredPosition = new Vector2(container.anchoredPosition.x, 1200f);
         }

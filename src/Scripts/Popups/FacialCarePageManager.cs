@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using TutorialShowcase;
 using DG.Tweening;
-using BubblePopup;
 
 public class FacialCarePageManager : GamePageManager
 {

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.EventSystems;
 using System;
-using RapidAccess.Utilities;
 using UnityEngine.SceneManagement;
 public class JuicePopup : BasePopUp
 {

@@ -1,0 +1,22 @@
+// Stand-in for the DragonBones Unity runtime (DragonBones.UnityArmatureComponent): the armature keeps the animation name it is given
+// and prints the animation played. No renderer.
+using System;
+using UnityEngine;
+
+namespace DragonBones
+{
+    public class UnityArmatureComponent : MonoBehaviour
+    {
+        string m_AnimationName;
+
+        public string animationName
+        {
+            get { return m_AnimationName; }
+            set
+            {
+                m_AnimationName = value;
+                Console.WriteLine("[dragonbones] " + gameObject.name + ": " + value);
+            }
+        }
+    }
+}
