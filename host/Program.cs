@@ -32,6 +32,7 @@ public static class Program
 ///   key KEYCODE             press and release a key (e.g. Escape) over two frames
 ///   mouse X Y down|up       move the mouse to a screen pixel, with the button held or not, for one frame
 ///   tap PATH                mouse down on the screen place of a (world) object for one frame, then up for one frame
+///   pinch PATH [STEPS]      two fingers 300 px apart on either side of the object close to 60 px in STEPS frames (20), then lift
 ///   look PATH               print whether the object is shown, where, its scale, colour and text
 /// Paths are GameObject paths from a scene root, e.g. /Canvas/BtnReset or /Canvas/ConfirmPopUp(Clone)/Container/Yes.
 /// </summary>
@@ -142,6 +143,19 @@ public class GameHost
                 Input.SetMouse(at, true);
                 Engine.Step();
                 Input.SetMouse(at, false);
+                Engine.Step();
+                break;
+            case "pinch":
+                Vector2 mid = EventSystem.ScreenPosition(Find(a[1]));
+                int frames = a.Length > 2 ? int.Parse(a[2]) : 20;
+                for (int i = 0; i <= frames + 1; i++)
+                {
+                    Vector2 d = new Vector2(150 - 120f * Math.Min(i, frames) / frames, 0);
+                    TouchPhase phase = i == 0 ? TouchPhase.Began : i > frames ? TouchPhase.Ended : TouchPhase.Moved;
+                    Input.SetTouches(new Touch { position = mid - d, phase = phase }, new Touch { position = mid + d, phase = phase });
+                    Engine.Step();
+                }
+                Input.SetTouches();
                 Engine.Step();
                 break;
             case "look":
