@@ -86,7 +86,7 @@ public class BeanPopup : BasePopUp
         if (m_BeanIsBomb) return;
         if (Input.touchCount > 1)
         {
-            if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began)
+            if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began || Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)
             {
                 if (m_StartPosition1 == Vector2.zero)
                 {
