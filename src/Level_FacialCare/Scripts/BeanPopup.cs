@@ -44,7 +44,7 @@ public class BeanPopup : BasePopUp
         mask.color = new Color(0, 0, 0, 0.5f);
 
         // 初始化内容面板的位置
-        if (animType == AnimType.WindowMove)
+        if (animType == AnimType.TopToCenter)
         {
             container.anchoredPosition = new Vector2(container.anchoredPosition.x, 1200f);
         }
@@ -86,7 +86,7 @@ public class BeanPopup : BasePopUp
         if (m_BeanIsBomb) return;
         if (Input.touchCount > 1)
         {
-            if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began)
+            if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began || Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)
             {
                 if (m_StartPosition1 == Vector2.zero)
                 {
