@@ -109,7 +109,7 @@ namespace UnityEngine
         {
             if (go.m_IsAsset) return;
             var list = new List<MonoBehaviour>();
-            CollectBehaviours(go.transform, list, active);
+            CollectBehaviours(go.transform, list, active, true);
             foreach (MonoBehaviour b in list)
             {
                 if (active) Wake(b);
@@ -121,10 +121,10 @@ namespace UnityEngine
             }
         }
 
-        static void CollectBehaviours(Transform t, List<MonoBehaviour> list, bool activating)
+        static void CollectBehaviours(Transform t, List<MonoBehaviour> list, bool activating, bool root = false)
         {
-            // only the objects whose own flag lets them follow the change
-            if (!t.gameObject.m_ActiveSelf) return;
+            // only the objects whose own flag lets them follow the change (the object switched itself always does)
+            if (!t.gameObject.m_ActiveSelf && !root) return;
             list.AddRange(t.gameObject.m_Components.OfType<MonoBehaviour>().Where(b => !b.m_Destroyed));
             foreach (Transform c in t.m_Children.ToArray()) CollectBehaviours(c, list, activating);
         }
