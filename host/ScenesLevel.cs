@@ -10,8 +10,6 @@ public static partial class Scenes
     /// <summary>The page manager a level scene is built with while the level's own is not in the build (a test sets it); null: none.</summary>
     public static Type levelPageManager;
 
-    static void Level_RepairGuitar() { Level("Level_RepairGuitar"); }
-
     static void Level_Party() { Level("Level_Party"); }
 
     static void Level_Spa() { Level("Level_Spa"); }

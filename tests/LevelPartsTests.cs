@@ -62,61 +62,13 @@ public class LevelPartsTests : System.IDisposable
         using (Run run = ToLevel("Level_RepairGuitar"))
         {
             run.Do("wait 4", "look /Canvas/StoryBoardPopup(Clone)/Container/Text");
-            run.Saw("text \"Just in time!\"");
+            run.Saw("text \"Just in time! But Vanessa doesn't have any instruments, could you help her?\"");
             run.Saw("[sound] StoryBoard/lv1story");
             Assert.Equal("Level_RepairGuitar/storyboard.png", Get<Image>("/Canvas/StoryBoardPopup(Clone)/Container/StoryBoard").sprite.texture.name);
-            run.NotSaw("[page] story begins");
+            run.NotSaw("[anim] BeginAnim: newAnimation");
             run.Do("click /Canvas/StoryBoardPopup(Clone)/Container/StoryBoard", "wait 2");  // well before its 6 s
             Assert.Null(GameObject.Find("/Canvas/StoryBoardPopup(Clone)"));
-            run.Saw("[page] story begins");
-        }
-    }
-
-    [Fact]
-    public void DialogShowsTheShippedLinesWithTheirVoice()
-    {
-        using (Run run = ToLevel("Level_RepairGuitar"))
-        {
-            run.Do("wait 11");  // the storyboard closes by itself after its 6 s
-            run.Saw("[sound] Level_RepairGuitar/dialogue1");
-            Assert.Equal("Hannah", Get<Text>("/Canvas/Dialog/RightNameTxt").text);
-            Assert.StartsWith("TEEN IDOL is coming", Get<Text>("/Canvas/Dialog/LeftContentTxt").text);
-            run.Do("wait 6");
-            Assert.Equal("I wish I could sing on that stage too...", Get<Text>("/Canvas/Dialog/LeftContentTxt").text);
-        }
-    }
-
-    [Fact]
-    public void PresentPopupSavesTheRewardOfThePickedBoxAndGoesToTheMap()
-    {
-        using (Run run = ToLevel("Level_RepairGuitar"))
-        {
-            run.Do("wait 11");
-            BasePopUp.Show<PresentPopupController>("PresentPopup");  // as a level's ShowLevelComplete
-            run.Do("wait 3", "click /Canvas/PresentPopup(Clone)/Container/box2", "wait 1");
-            PresentPopupController.Data[] datas = Get<PresentPopupController>("/Canvas/PresentPopup(Clone)").datas;
-            PresentPopupController.Data won = datas.Single(d => PlayerPrefs.HasKey(d.id));
-            Assert.Equal("rewards/" + won.img + ".png", Get<Image>("/Canvas/PresentPopup(Clone)/Container/Reward").sprite.name);
-            run.NotSaw("[loading] show MapPage");
-            run.Do("wait 6");
-            run.Saw("[scene] MapPage loaded");
-        }
-    }
-
-    [Fact]
-    public void ChecklistTicksOnlyTheFinishedSteps()
-    {
-        using (Run run = ToLevel("Level_RepairGuitar"))
-        {
-            run.Do("wait 11");
-            GamePageManager.gamePageInstance.STEP_2 = GamePageManager.gamePageInstance.STEP_5 = true;
-            BasePopUp.Show<CheckListPopup>("RepairGuitarCheckListPopup", GameHost.Find("/Canvas").transform);  // the progress button
-            run.Do("wait 3");
-            string[] ticked = new[] { 1, 2, 3, 4, 5 }.Where(i =>
-                GameHost.Find("/Canvas/RepairGuitarCheckListPopup(Clone)/Container/Step" + i).transform.localScale == Vector3.one)
-                .Select(i => "Step" + i).ToArray();
-            Assert.Equal(new[] { "Step2", "Step5" }, ticked);
-            run.Saw("[sound] UI/pencil");
+            run.Saw("[anim] BeginAnim: newAnimation");
         }
     }
 

@@ -7,7 +7,7 @@ public class MapTests
     const string Roads = "/Map/Container/Roads/L";
 
     // Home -> Play -> the story skipped page by page -> the Map page, its road and buttons shown
-    static Run ToMap(Run run)
+    internal static Run ToMap(Run run)
     {
         return run.ToHome().Do("click /Canvas/BtnPlay", "wait 3", "click /Canvas/BtnSkip", "wait 2",
             "click /Canvas/BtnSkip", "wait 2", "click /Canvas/BtnSkip", "wait 3");
@@ -168,16 +168,10 @@ public class MapTests
         using (Run run = new Run())
         {
             ToMap(run).Do("tap " + Roads + "1", "wait 2");
-            // the level UI's map button, as a level scene holds it (the level UIs come with their levels)
-            GameObject btn = new GameObject("BtnMap");
-            btn.SetActive(false);
-            btn.AddComponent<RectTransform>();
-            btn.transform.SetParent(GameHost.Find("/Canvas").transform, false);
-            btn.AddComponent<UITouchScale>().onTouchClick.AddPersistentCall(btn.AddComponent<CommUIButtonController>(), "OnClickMapButton");
-            btn.SetActive(true);
-            run.Do("wait 0.1", "click /Canvas/BtnMap", "wait 1", "click /Canvas/ConfirmPopUp(Clone)/Container/No", "wait 2");
+            // the level UI's home button goes to the map, after asking
+            run.Do("click /Canvas/UI/Top/BtnHome", "wait 1", "click /Canvas/ConfirmPopUp(Clone)/Container/No", "wait 2");
             Assert.Equal("Level_RepairGuitar", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            run.Do("click /Canvas/BtnMap", "wait 1", "click /Canvas/ConfirmPopUp(Clone)/Container/Yes", "wait 2");
+            run.Do("click /Canvas/UI/Top/BtnHome", "wait 1", "click /Canvas/ConfirmPopUp(Clone)/Container/Yes", "wait 2");
             Assert.Equal("MapPage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
     }

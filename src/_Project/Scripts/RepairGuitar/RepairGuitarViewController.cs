@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
-using AudioSystem;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.EventSystems;
@@ -182,7 +181,7 @@ public class RepairGuitarViewController : BaseView
         AudioManager.Instance.PlaySoundEffect("UI/magic");
         StartCoroutine(LoadSpriteAndReplace("Level_RepairGuitar/Guitar_unbroken.png", m_Guitar.m_GuitarShank));
 
-        m_Guitar.SetRepairFromCrashed();
+        m_Guitar.SetRepairFromCrashed(null);
         
         yield return new WaitForSeconds(1.0f);
 
