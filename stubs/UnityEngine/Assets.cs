@@ -259,3 +259,9 @@ namespace UnityEngine
         public Bounds bounds { get; set; }
     }
 }
+
+namespace UnityEngine.Rendering
+{
+    // the blend factors a material's _BlendSrc/_BlendDst take
+    public enum BlendMode { Zero = 0, One = 1 }
+}

@@ -174,7 +174,7 @@ public class RingPopupController : BasePopUp
         yield return new WaitForSeconds(0.5f);
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_close");
         topParts.SetParent(transform);
-        if (animType == AnimType.Up)
+        if (animType == AnimType.TopToCenter)
         {
             yield return container.DOAnchorPosY(1200, 0.6f).SetEase(Ease.InBack).WaitForCompletion();
         }
