@@ -161,7 +161,7 @@ public class SpaPageViewController : BaseView
 		{
 			SpaPageManager.Instance.quanpingParticle.Play();
 			SpaPageManager.Instance.STEP_2 = true;
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
 		}
 	}
@@ -173,7 +173,7 @@ public class SpaPageViewController : BaseView
 		{
 			SpaPageManager.Instance.quanpingParticle.Play();
 			SpaPageManager.Instance.STEP_3 = true;
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
 		}
 	}
@@ -181,13 +181,13 @@ public class SpaPageViewController : BaseView
 	public void OnHoverClothes(CollisionTriggerTool tool)
 	{
 		tool.HideDraggingTip();
-		tool.SetDragEnable(enable: false);
+		tool.SetDragEnable(value: false);
 		tool.enabled = false;
 		tool.drager.dragTarget.DOMove(tool.currentCollider.transform.position, 0.4f).OnComplete(delegate
 		{
 			tool.drager.BackPosition();
 			tool.drager.SetDefaultPosition();
-			tool.SetDragEnable(enable: true);
+			tool.SetDragEnable(value: true);
 			tool.enabled = true;
 			StartCoroutine(PlayChangeClothseAnim());
 		});
@@ -204,7 +204,7 @@ public class SpaPageViewController : BaseView
 		{
 			SpaPageManager.Instance.quanpingParticle.Play();
 			SpaPageManager.Instance.STEP_1 = true;
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
 		}
 	}
@@ -213,7 +213,7 @@ public class SpaPageViewController : BaseView
 	{
 		BlockLayer.Show("BlockLayer2");
 		tool.HideDraggingTip();
-		tool.SetDragEnable(enable: false);
+		tool.SetDragEnable(value: false);
 		tool.enabled = false;
 		AudioManager.Instance.PlaySoundEffect("Common/comb_use");
 		tool.drager.dragTarget.DOMove(tool.currentCollider.transform.position, 0.5f).OnComplete(delegate
@@ -223,7 +223,7 @@ public class SpaPageViewController : BaseView
 			{
 				foamTool.ResetCheckData(m_FullFaceCheckData);
 			}
-			tool.SetDragEnable(enable: true);
+			tool.SetDragEnable(value: true);
 			tool.enabled = true;
 			tool.drager.BackPosition();
 			tool.drager.SetDefaultPosition();
@@ -231,7 +231,7 @@ public class SpaPageViewController : BaseView
 			{
 				SpaPageManager.Instance.quanpingParticle.Play();
 				SpaPageManager.Instance.STEP_1 = true;
-				SpaPageManager.Instance.CheckLevelComplete(anim: true);
+				SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 				AudioManager.Instance.PlaySoundEffect("UI/magic");
 			}
 			BlockLayer.Remove();
@@ -265,7 +265,7 @@ public class SpaPageViewController : BaseView
 			{
 				SpaPageManager.Instance.quanpingParticle.Play();
 				SpaPageManager.Instance.STEP_3 = true;
-				SpaPageManager.Instance.CheckLevelComplete(anim: true);
+				SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 				AudioManager.Instance.PlaySoundEffect("UI/magic");
 			}
 			ZoomOut();
@@ -281,14 +281,14 @@ public class SpaPageViewController : BaseView
 	{
 		BlockLayer.Show("BlockLayer2");
 		tool.HideDraggingTip();
-		tool.SetDragEnable(enable: false);
+		tool.SetDragEnable(value: false);
 		tool.enabled = false;
 		Transform dragTarget = tool.drager.dragTarget;
 		dragTarget.DOMove(tool.currentCollider.transform.position, 0.3f).OnComplete(delegate
 		{
 			m_Bag.gameObject.SetActive(value: true);
 			tool.drager.BackPosition();
-			tool.SetDragEnable(enable: true);
+			tool.SetDragEnable(value: true);
 			tool.enabled = true;
 			tool.currentCollider.gameObject.SetActive(value: false);
 			BlockLayer.Remove();
@@ -307,7 +307,7 @@ public class SpaPageViewController : BaseView
 	{
 		BlockLayer.Show("BlockLayer2");
 		tool.HideDraggingTip();
-		tool.SetDragEnable(enable: false);
+		tool.SetDragEnable(value: false);
 		tool.enabled = false;
 		Transform target = tool.drager.dragTarget;
 		Vector3 orginToTriggerOffset = tool.drager.orginToTriggerOffset;
@@ -336,7 +336,7 @@ public class SpaPageViewController : BaseView
 					tool.drager.OnTweenOverAction += OnTool5SuccessBack;
 				}
 				tool.drager.BackPosition();
-				tool.SetDragEnable(enable: true);
+				tool.SetDragEnable(value: true);
 				tool.enabled = true;
 				BlockLayer.Remove();
 			});
@@ -374,7 +374,7 @@ public class SpaPageViewController : BaseView
 		tool.drager.OnTweenOverAction += OnTool2Back;
 		m_Tool2Finish = false;
 		tool.HideDraggingTip();
-		tool.SetDragEnable(enable: false);
+		tool.SetDragEnable(value: false);
 		tool.enabled = false;
 		tool.drager.dragTarget.gameObject.SetActive(value: false);
 		StartCoroutine(PlayTool2Anim(tool));
@@ -405,7 +405,7 @@ public class SpaPageViewController : BaseView
 		m_Girl.Find("AnimRoot/slots/red/red").gameObject.SetActive(value: false);
 		AudioManager.Instance.PlaySoundEffect("Common/much_better");
 		tool.drager.BackPosition();
-		tool.SetDragEnable(enable: true);
+		tool.SetDragEnable(value: true);
 		tool.enabled = true;
 		tool.drager.dragTarget.gameObject.SetActive(value: true);
 		m_Tool2Finish = true;
@@ -420,7 +420,7 @@ public class SpaPageViewController : BaseView
 		{
 			SpaPageManager.Instance.quanpingParticle.Play();
 			SpaPageManager.Instance.STEP_2 = true;
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
 		}
 	}
@@ -439,14 +439,14 @@ public class SpaPageViewController : BaseView
 	{
 		BlockLayer.Show("BlockLayer2");
 		tool.HideDraggingTip();
-		tool.SetDragEnable(enable: false);
+		tool.SetDragEnable(value: false);
 		tool.enabled = false;
 		m_CurrentTool = tool;
 		Transform dragTarget = tool.drager.dragTarget;
 		dragTarget.DOMove(tool.currentCollider.transform.position, 0.3f).OnComplete(delegate
 		{
 			tool.drager.BackPosition();
-			tool.SetDragEnable(enable: true);
+			tool.SetDragEnable(value: true);
 			tool.enabled = true;
 			BlockLayer.Remove();
 			SpaPageManager.Instance.uiController.ShowShoesPopup(tool.transform);
@@ -457,7 +457,7 @@ public class SpaPageViewController : BaseView
 	{
 		m_CurrentTool.drager.BackPosition();
 		m_CurrentTool.drager.SetDefaultPosition();
-		m_CurrentTool.SetDragEnable(enable: true);
+		m_CurrentTool.SetDragEnable(value: true);
 		m_CurrentTool.enabled = true;
 		StartCoroutine(PlayshakekNotebookAnim());
 	}
@@ -473,7 +473,7 @@ public class SpaPageViewController : BaseView
 		{
 			SpaPageManager.Instance.quanpingParticle.Play();
 			SpaPageManager.Instance.STEP_4 = true;
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
 		}
 		BlockLayer.Remove();
@@ -491,7 +491,7 @@ public class SpaPageViewController : BaseView
 			{
 				SpaPageManager.Instance.quanpingParticle.Play();
 				SpaPageManager.Instance.STEP_2 = true;
-				SpaPageManager.Instance.CheckLevelComplete(anim: true);
+				SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 				AudioManager.Instance.PlaySoundEffect("UI/magic");
 			}
 		};
@@ -533,7 +533,7 @@ public class SpaPageViewController : BaseView
 		{
 			SpaPageManager.Instance.quanpingParticle.Play();
 			SpaPageManager.Instance.STEP_2 = true;
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
 		}
 		foamTool.ResetStatus();
@@ -591,7 +591,7 @@ public class SpaPageViewController : BaseView
 		{
 			SpaPageManager.Instance.quanpingParticle.Play();
 			SpaPageManager.Instance.STEP_5 = true;
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
 		}
 	}
@@ -604,7 +604,7 @@ public class SpaPageViewController : BaseView
 			SpaPageManager.Instance.STEP_4 = true;
 			SpaPageManager.Instance.quanpingParticle.Play();
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 		}
 	}
 
@@ -616,7 +616,7 @@ public class SpaPageViewController : BaseView
 			SpaPageManager.Instance.STEP_4 = true;
 			SpaPageManager.Instance.quanpingParticle.Play();
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 		}
 	}
 
@@ -655,7 +655,7 @@ public class SpaPageViewController : BaseView
 		{
 			SpaPageManager.Instance.quanpingParticle.Play();
 			SpaPageManager.Instance.STEP_5 = true;
-			SpaPageManager.Instance.CheckLevelComplete(anim: true);
+			SpaPageManager.Instance.CheckLevelComplete(showChangeAnim: true);
 			AudioManager.Instance.PlaySoundEffect("UI/magic");
 			m_BagCollider.gameObject.SetActive(value: false);
 			m_BagRoot.gameObject.SetActive(value: false);
