@@ -115,18 +115,18 @@ namespace UnityEngine
                 if (active) Wake(b);
                 else
                 {
-                    if (b.m_Enabled) Call(b, "OnDisable");
+                    if (b.m_Enabled && b.m_Awoken) Call(b, "OnDisable");
                     foreach (Coroutine c in b.m_Coroutines.ToArray()) c.Stop();
                 }
             }
         }
 
-        static void CollectBehaviours(Transform t, List<MonoBehaviour> list, bool activating)
+        static void CollectBehaviours(Transform t, List<MonoBehaviour> list, bool activating, bool root = true)
         {
-            // only the objects whose own flag lets them follow the change
-            if (!t.gameObject.m_ActiveSelf) return;
+            // the object switched, and those below whose own flag lets them follow the change
+            if (!root && !t.gameObject.m_ActiveSelf) return;
             list.AddRange(t.gameObject.m_Components.OfType<MonoBehaviour>().Where(b => !b.m_Destroyed));
-            foreach (Transform c in t.m_Children.ToArray()) CollectBehaviours(c, list, activating);
+            foreach (Transform c in t.m_Children.ToArray()) CollectBehaviours(c, list, activating, false);
         }
 
         internal static void ScheduleDestroy(Object o, float delay) { s_PendingDestroy.Add(new KeyValuePair<Object, float>(o, Time.time + delay)); }
