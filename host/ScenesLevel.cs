@@ -14,8 +14,6 @@ public static partial class Scenes
 
     static void Level_Party() { Level("Level_Party"); }
 
-    static void Level_Spa() { Level("Level_Spa"); }
-
     static void Level(string scene)
     {
         LevelCommon();

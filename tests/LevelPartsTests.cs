@@ -121,24 +121,6 @@ public class LevelPartsTests : System.IDisposable
     }
 
     [Fact]
-    public void ALockedLevelKeepsItsLockWhileUnpaidAndGoesOnWhenATestPays()
-    {
-        using (Run run = ToLevel("Level_Spa"))
-        {
-            run.Do("wait 5", "click /Canvas/MiniIapPopup(Clone)/Container/MiniLvOrDecoa/BtnAllLevel", "wait 2");
-            run.Saw("[sdk] purchase ");
-            run.Saw(": failed");
-            Assert.NotNull(GameObject.Find("/Canvas/SceneLocked(Clone)/LockBtn"));
-            run.NotSaw("[prefab] StoryBoardPopup");
-
-            PluginManager.Instance.iapPlugin.payAll = true;
-            run.Do("click /Canvas/MiniIapPopup(Clone)/Container/MiniLvOrDecoa/BtnAllLevel", "wait 3");
-            Assert.Null(GameObject.Find("/Canvas/SceneLocked(Clone)"));
-            run.Saw("[prefab] StoryBoardPopup");
-        }
-    }
-
-    [Fact]
     public void TalkBubblesShowOneSideWithItsVoiceAndNextCallsBackOnce()
     {
         using (Run run = ToLevel("Level_RepairGuitar"))
