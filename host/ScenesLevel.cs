@@ -11,8 +11,6 @@ public static partial class Scenes
     public static Type levelPageManager;
 
 
-    static void Level_Spa() { Level("Level_Spa"); }
-
     static void Level(string scene)
     {
         LevelCommon();
