@@ -63,11 +63,67 @@ public static partial class Scenes
         return canvas.transform;
     }
 
-    static UITouchScale Touch(Component button, UnityEngine.Object target, string method)
+    static UITouchScale Touch(Component button, UnityEngine.Object target, string method, object argument = null)
     {
         UITouchScale touch = button.gameObject.AddComponent<UITouchScale>();
-        touch.onTouchClick.AddPersistentCall(target, method);
+        touch.onTouchClick.AddPersistentCall(target, method, argument);
         return touch;
+    }
+
+    /// <summary>A button (Image + Button) whose click calls target.method(argument).</summary>
+    static Button Btn(string name, Transform parent, float x, float y, UnityEngine.Object target, string method, object argument = null)
+    {
+        Button button = Ui<Button>(name, parent, x, y);
+        button.gameObject.AddComponent<Image>();
+        if (target != null) button.onClick.AddPersistentCall(target, method, argument);
+        return button;
+    }
+
+    /// <summary>A button whose click calls target.method(its own Transform), as a Show...Popup(Transform) opener is wired.</summary>
+    static Button Opener(string name, Transform parent, float x, float y, UnityEngine.Object target, string method)
+    {
+        Button button = Btn(name, parent, x, y, null, null);
+        button.onClick.AddPersistentCall(target, method, button.transform);
+        return button;
+    }
+
+    static SpriteRenderer Sprite(string name, Transform parent, float x = 0, float y = 0)
+    {
+        GameObject go = Obj(name, parent);
+        go.transform.localPosition = new Vector3(x, y, 0);
+        return go.AddComponent<SpriteRenderer>();
+    }
+
+    static BoxCollider2D Box(Component c, float w, float h)
+    {
+        BoxCollider2D box = c.gameObject.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(w, h);
+        return box;
+    }
+
+    /// <summary>A world box (w x h) at (x, y) under the parent: a place the tools are dragged onto.</summary>
+    static BoxCollider2D Box(string name, Transform parent, float x, float y, float w, float h)
+    {
+        GameObject go = Obj(name, parent);
+        go.transform.localPosition = new Vector3(x, y, 0);
+        return Box(go.transform, w, h);
+    }
+
+    /// <summary>A bar tool: Image, UGUIDrag with its tip at its centre, the tool script; a CollisionTriggerTool's hover on its targets
+    /// calls handler.onHover(the tool), as the inspector wires it.</summary>
+    static T Tool<T>(string name, Transform bar, float x, float y, UnityEngine.Object handler = null, string onHover = null,
+        params Component[] targets) where T : BaseTool
+    {
+        Image image = Ui<Image>(name, bar, x, y);
+        image.gameObject.AddComponent<UGUIDrag>().triggerPos = image.transform;
+        T tool = image.gameObject.AddComponent<T>();
+        tool.tool_default_Image = image;
+        if (tool is CollisionTriggerTool trigger)
+        {
+            trigger.colliders = Array.ConvertAll(targets, t => t.GetComponent<Collider2D>());
+            if (onHover != null) trigger.onHoverCollisionsEvt.AddPersistentCall(handler, onHover, tool);
+        }
+        return tool;
     }
 
     static BasePageManager.Asset[] StreamingTextures(params string[] paths)

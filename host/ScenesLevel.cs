@@ -1,23 +1,10 @@
-// The level scenes, as far as the parts every level shares: camera, Canvas, event system, the dialog panel (DialogManager) and the talk
-// bubbles (TalkUIController). A level's own page manager, views and tools come with its level; until then the scene gets the page
-// manager a test names.
-using System;
+// The parts every level scene shares: camera, Canvas, event system, the dialog panel (DialogManager) and the talk bubbles
+// (TalkUIController). Each level's own page manager, views and tools are built in host/ScenesLevel<Level>.cs.
 using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    /// <summary>The page manager a level scene is built with while the level's own is not in the build (a test sets it); null: none.</summary>
-    public static Type levelPageManager;
-
-
-    static void Level(string scene)
-    {
-        LevelCommon();
-        if (levelPageManager != null) Obj(levelPageManager.Name).AddComponent(levelPageManager);
-        else Console.WriteLine("[host] " + scene + ": its page manager is not in the build yet");
-    }
-
     /// <summary>What every level scene holds: camera, Canvas, event system, the dialog panel and the talk bubbles. Returns the Canvas.</summary>
     static Transform LevelCommon()
     {

@@ -5,35 +5,6 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    // a toolbar tool: Image, UGUIDrag, the tool script; the hover (if any) calls the handler with the tool as argument
-    static T FacialTool<T>(string name, Transform bar, float y, Object handler = null, string onHover = null, params Collider2D[] targets) where T : BaseTool
-    {
-        GameObject go = Ui<Image>(name, bar, 0, y).gameObject;
-        go.AddComponent<UGUIDrag>();
-        T tool = go.AddComponent<T>();
-        if (tool is CollisionTriggerTool trigger)
-        {
-            trigger.colliders = targets;
-            if (onHover != null) trigger.onHoverCollisionsEvt.AddPersistentCall(handler, onHover, tool);
-        }
-        return tool;
-    }
-
-    // a button whose tap calls the handler with one argument
-    static void FacialTap(Component button, Object handler, string method, object argument)
-    {
-        button.gameObject.AddComponent<UITouchScale>().onTouchClick.AddPersistentCall(handler, method, argument);
-    }
-
-    static BoxCollider2D FacialBox(string name, Transform parent, float x, float y, float w, float h)
-    {
-        GameObject go = Obj(name, parent);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(w, h);
-        return box;
-    }
-
     static void Level_FacialCare()
     {
         Transform canvas = LevelCommon();
@@ -50,17 +21,16 @@ public static partial class Scenes
         view.m_GirlMat = new Material(Shader.Find("Unlit/Transparent"));
         view.m_Guitar = Obj("Guitar", view.transform).AddComponent<SpriteRenderer>();
         view.m_Guitar.transform.localPosition = new Vector3(-3, 0.5f, 0);
-        BoxCollider2D guitar = view.m_Guitar.gameObject.AddComponent<BoxCollider2D>();
-        guitar.size = new Vector2(1.2f, 2f);
+        BoxCollider2D guitar = Box(view.m_Guitar, 1.2f, 2f);
         view.m_Container = Obj("Container", view.transform).transform;
         view.m_MainRole = Obj("Girl", view.m_Container).transform;
         view.m_MainRole.localPosition = new Vector3(-8, 0, 0);
         Obj("AnimationRoot", view.m_MainRole).AddComponent<Animator>();
         Transform girl = view.m_MainRole;
-        BoxCollider2D nose = FacialBox("Nose", girl, 0, 1.1f, 0.4f, 0.3f);
-        BoxCollider2D mouth = FacialBox("Mouth", girl, 0, 0.7f, 0.5f, 0.3f);
-        BoxCollider2D forehead = FacialBox("Forehead", girl, 0, 2, 2, 0.6f);
-        BoxCollider2D face = FacialBox("Face", girl, 0, 1.3f, 1.4f, 1.6f);
+        BoxCollider2D nose = Box("Nose", girl, 0, 1.1f, 0.4f, 0.3f);
+        BoxCollider2D mouth = Box("Mouth", girl, 0, 0.7f, 0.5f, 0.3f);
+        BoxCollider2D forehead = Box("Forehead", girl, 0, 2, 2, 0.6f);
+        BoxCollider2D face = Box("Face", girl, 0, 1.3f, 1.4f, 1.6f);
         view.m_Sweat = Obj("Sweat", girl).AddComponent<ParticleSystem>();
         view.m_Sweat.transform.localPosition = new Vector3(0, 2, 0);
         view.m_Sweat.Play();
@@ -71,7 +41,7 @@ public static partial class Scenes
         view.m_BadyBling.gameObject.SetActive(false);
 
         // the cream on the cheek: rubbing it fades Step1..3
-        Cream cream = FacialBox("Cream", girl, 0.9f, 0.2f, 0.5f, 0.5f).gameObject.AddComponent<Cream>();
+        Cream cream = Box("Cream", girl, 0.9f, 0.2f, 0.5f, 0.5f).gameObject.AddComponent<Cream>();
         cream.layerMask = 1;
         foreach (string step in new[] { "Step1", "Step2", "Step3" }) Obj(step, cream.transform).AddComponent<SpriteRenderer>();
 
@@ -85,14 +55,14 @@ public static partial class Scenes
         Touch(ui.btnStore, ui.btnStore.gameObject.AddComponent<CommUIButtonController>(), "OnClickStore");
         ui.btnMoregame = Ui<Image>("BtnMoregame", top, -240, 100).rectTransform;
         ui.btnProgress = Ui<Image>("BtnProgress", right, 100, 250).rectTransform;
-        FacialTap(ui.btnProgress, ui, "ShowChecklistPopup", ui.btnProgress);
+        Touch(ui.btnProgress, ui, "ShowChecklistPopup", ui.btnProgress);
         Image eyelashBtn = Ui<Image>("BtnEyelash", right, -88, 100);
-        FacialTap(eyelashBtn, ui, "ShowMakeEyelashPopup", eyelashBtn.transform);
+        Touch(eyelashBtn, ui, "ShowMakeEyelashPopup", eyelashBtn.transform);
         for (int i = 1; i <= 3; i++)   // the beans on her face
         {
             Image bean = Ui<Image>("Bean" + i, ui.transform, 80 - 40 * i, 100 + 20 * (i % 2));
             bean.rectTransform.sizeDelta = new Vector2(30, 30);
-            FacialTap(bean, ui, "ShowBeanPopup", bean.transform);
+            Touch(bean, ui, "ShowBeanPopup", bean.transform);
         }
         ui.handTip = Ui<RectTransform>("HandTip", ui.transform);
         Ui<Image>("Image", ui.handTip);
@@ -104,33 +74,32 @@ public static partial class Scenes
         // one's place), then the foam tube and the Tool6 that takes its place
         ui.firstBar = Ui<RectTransform>("FirstBar", left, -90, 0);
         Ui<Image>("Bg", ui.firstBar);
-        CollisionTriggerTool tool1 = FacialTool<CollisionTriggerTool>("Tool1", ui.firstBar, 250, view, "OnTool1Hover", nose);
+        CollisionTriggerTool tool1 = Tool<CollisionTriggerTool>("Tool1", ui.firstBar, 0, 250, view, "OnTool1Hover", nose);
         Ui<Image>("Image", Ui<RectTransform>("Paper", tool1.transform, 0, 17.4f));
         Image tissue = Ui<Image>("Tissue", tool1.transform);
         tissue.color = new Color(1, 1, 1, 0);
-        tool1.GetComponent<UGUIDrag>().dragTarget = tissue.transform;
+        tool1.GetComponent<UGUIDrag>().dragTarget = tool1.GetComponent<UGUIDrag>().triggerPos = tissue.transform;
         tool1.onToolStart.AddPersistentCall(ui, "Tool1ShowAnim", tool1.GetComponent<UGUIDrag>());
-        CollisionTriggerTool tool2 = FacialTool<CollisionTriggerTool>("Tool2", ui.firstBar, 150, view, "OnTool2Hover", mouth);
+        CollisionTriggerTool tool2 = Tool<CollisionTriggerTool>("Tool2", ui.firstBar, 0, 150, view, "OnTool2Hover", mouth);
         Ui<Image>("Gai", tool2.transform, 0, 17);
         tool2.onToolStart.AddPersistentCall(ui, "Tool2ShowAnim", tool2.GetComponent<UGUIDrag>());
         ui.m_ToolCupEmpty = tool2.transform;
-        CollisionTriggerTool tool3 = FacialTool<CollisionTriggerTool>("Tool3", ui.firstBar, 50, view, "OnTool3Hover", forehead);
+        CollisionTriggerTool tool3 = Tool<CollisionTriggerTool>("Tool3", ui.firstBar, 0, 50, view, "OnTool3Hover", forehead);
         tool3.onToolStart.AddPersistentCall(view, "OnTool3StartDrag", tool3.GetComponent<UGUIDrag>());
-        CollisionTriggerTool tool4 = FacialTool<CollisionTriggerTool>("Tool4", ui.firstBar, -50, view, "OnTool4Hover", face);
+        CollisionTriggerTool tool4 = Tool<CollisionTriggerTool>("Tool4", ui.firstBar, 0, -50, view, "OnTool4Hover", face);
         Obj("Spray", tool4.transform).AddComponent<ParticleSystem>();
-        FacialTool<CollisionTriggerTool>("Tool5", ui.firstBar, -150, view, "OnTool5Hover", guitar);
-        CollisionTriggerTool cupFull = FacialTool<CollisionTriggerTool>("ToolCupFull", ui.firstBar, 150, view, "OnTool6Hover", mouth);
+        Tool<CollisionTriggerTool>("Tool5", ui.firstBar, 0, -150, view, "OnTool5Hover", guitar);
+        CollisionTriggerTool cupFull = Tool<CollisionTriggerTool>("ToolCupFull", ui.firstBar, 0, 150, view, "OnTool6Hover", mouth);
         Transform juice = Ui<Image>("Image", cupFull.transform).transform;
         Ui<Image>("juice_s", juice);
         Ui<Image>("juice_b", juice).gameObject.SetActive(false);
-        cupFull.GetComponent<UGUIDrag>().dragTarget = juice;
+        cupFull.GetComponent<UGUIDrag>().dragTarget = cupFull.GetComponent<UGUIDrag>().triggerPos = juice;
         cupFull.onToolStart.AddPersistentCall(view, "OnTool6StartDrag", cupFull.GetComponent<UGUIDrag>());
         cupFull.gameObject.SetActive(false);
         ui.m_ToolCupFull = cupFull.transform;
 
         // the foam tube: foam on three points of the face; when full it gives its place to Tool6, which washes the foam off
-        FoamTool foam = FacialTool<FoamTool>("Foam", ui.firstBar, -250);
-        foam.GetComponent<UGUIDrag>().triggerPos = foam.transform;
+        FoamTool foam = Tool<FoamTool>("Foam", ui.firstBar, 0, -250);
         foam.foamAddContainer = Obj("Foam", girl).transform;
         foam.foamAddContainer.localPosition = new Vector3(0, 1.3f, 0);
         GameObject prefabs = Obj("Prefabs", view.transform);
@@ -141,7 +110,7 @@ public static partial class Scenes
         foam.checkData.checkPoints.AddRange(new[] { new Vector2(-0.4f, 0), new Vector2(0, 0), new Vector2(0.4f, 0) });
         foam.onAddComplete.AddPersistentCall(view, "OnTool1Complete", foam);
         view.foamTool = foam;
-        FoamCleanTool tool6 = FacialTool<FoamCleanTool>("Tool6", ui.firstBar, -250);
+        FoamCleanTool tool6 = Tool<FoamCleanTool>("Tool6", ui.firstBar, 0, -250);
         tool6.foamTools = new[] { foam };
         Transform towel = Ui<Image>("Towel", tool6.transform).transform;
         Ui<Image>("Image", towel).gameObject.SetActive(false);
@@ -154,8 +123,7 @@ public static partial class Scenes
         // Nothing in the level's code shows the mask or the eyebrow (StartTornMask and the plucking have no caller): built inactive.
         view.m_EyebrowPlate = Ui<Image>("EyebrowPlate", ui.transform, 715, 0).rectTransform;
         Plate plate = view.m_EyebrowPlate.gameObject.AddComponent<Plate>();
-        BoxCollider2D plateBox = plate.gameObject.AddComponent<BoxCollider2D>();
-        plateBox.size = new Vector2(300, 300);
+        BoxCollider2D plateBox = Box(plate, 300, 300);
         GameObject mask = Obj("FaceMask", view.m_Container);
         mask.transform.localPosition = new Vector3(0.42f, 1.3f, 0);
         mask.AddComponent<SpriteRenderer>();
@@ -165,7 +133,7 @@ public static partial class Scenes
         maskTool.cols = new Collider2D[] { plateBox };
         maskTool.onHover.AddPersistentCall(plate, "OnMaskHover", mask);
         mask.SetActive(false);
-        Eyebrow eyebrow = FacialBox("Eyebrow", girl, 0, 1.6f, 0.6f, 0.2f).gameObject.AddComponent<Eyebrow>();
+        Eyebrow eyebrow = Box("Eyebrow", girl, 0, 1.6f, 0.6f, 0.2f).gameObject.AddComponent<Eyebrow>();
         eyebrow.m_Eyebrow = Obj("Brow", eyebrow.transform).transform;
         eyebrow.m_Eyebrow.gameObject.AddComponent<SpriteRenderer>();
         eyebrow.m_UIDragEyebrow = Ui<Image>("DragEyebrow", ui.transform).rectTransform;

@@ -39,16 +39,16 @@ public static partial class Scenes
             t.gameObject.AddComponent<SpriteRenderer>();
             t.gameObject.SetActive(slot.EndsWith("1"));
         }
-        view.m_LeftEyeShadow = MakeupSprite("LeftEyeShadow", view.m_MainRole, -0.3f, 1.3f);
-        view.m_RightEyeShadow = MakeupSprite("RightEyeShadow", view.m_MainRole, 0.3f, 1.3f);
-        view.leftSticker = MakeupSprite("LeftSticker", view.m_MainRole, -0.3f, 1.1f);
-        view.rightSticker = MakeupSprite("RightSticker", view.m_MainRole, 0.3f, 1.1f);
-        view.m_Eyelash = MakeupSprite("Eyelash", view.m_MainRole, 0, 1.2f);
-        view.m_Mouth = MakeupSprite("Mouth", view.m_MainRole, 0, 0.2f);
-        view.m_Hairpin = MakeupSprite("Hairpin", view.m_MainRole, -0.8f, 2.2f);
+        view.m_LeftEyeShadow = Sprite("LeftEyeShadow", view.m_MainRole, -0.3f, 1.3f);
+        view.m_RightEyeShadow = Sprite("RightEyeShadow", view.m_MainRole, 0.3f, 1.3f);
+        view.leftSticker = Sprite("LeftSticker", view.m_MainRole, -0.3f, 1.1f);
+        view.rightSticker = Sprite("RightSticker", view.m_MainRole, 0.3f, 1.1f);
+        view.m_Eyelash = Sprite("Eyelash", view.m_MainRole, 0, 1.2f);
+        view.m_Mouth = Sprite("Mouth", view.m_MainRole, 0, 0.2f);
+        view.m_Hairpin = Sprite("Hairpin", view.m_MainRole, -0.8f, 2.2f);
         view.m_Hairpin.enabled = false;
         view.eyeContainer = Obj("EyeContainer", view.m_MainRole).transform;
-        view.m_Blusher = MakeupSprite("Blusher", view.m_MainRole, 0, 0.6f);
+        view.m_Blusher = Sprite("Blusher", view.m_MainRole, 0, 0.6f);
         for (int i = 1; i <= 8; i++)
             Obj("P" + i, view.m_Blusher.transform).transform.localPosition = new Vector3((i <= 4 ? -0.5f : 0.5f) + (i % 2) * 0.1f, (i % 4) * 0.05f, 0);
         view.m_SmokeColor = new[] { new Color(1, 0.5f, 0.6f), new Color(1, 0.3f, 0.3f), new Color(0.8f, 0.4f, 1) };
@@ -71,25 +71,25 @@ public static partial class Scenes
         Transform right = Ui<RectTransform>("Right", ui.transform, 568, 0);
         ui.firstBar = Ui<RectTransform>("FirstBar", left, -90, 0);
         Ui<Image>("Bg", ui.firstBar);
-        CollisionTriggerTool drier = MakeupTool(ui.firstBar, "Tool1", 300, hair, view, "OnDrierHover");
+        CollisionTriggerTool drier = Tool<CollisionTriggerTool>("Tool1", ui.firstBar, 0, 300, view, "OnDrierHover", hair);
         drier.onToolStart.AddPersistentCall(view, "OnDrierStartDrag", drier.GetComponent<UGUIDrag>());
         drier.onToolEnd.AddPersistentCall(view, "OnDrierEndDrag", drier.GetComponent<UGUIDrag>());
         drier.gameObject.AddComponent<ParticleSystem>();  // its wind
-        MakeupTool(ui.firstBar, "Tool2", 230, eyeshadow, view, "OnHoverEyeshadowZone");
-        MakeupTool(ui.firstBar, "Tool3", 160, eyelash, view, "OnHoverEyelashZone");
-        view.m_BlusherBoxEmptyTool = MakeupTool(ui.firstBar, "Tool4", 90, cheek, view, "OnTool4Hover").gameObject;
-        MakeupTool(ui.firstBar, "Tool5", 20, hairpin, view, "OnTool5Hover");
-        view.m_BlusherBoxFullTool = MakeupTool(ui.firstBar, "Tool6", 90, cheek, view, "OnTool6Hover").gameObject;
+        Tool<CollisionTriggerTool>("Tool2", ui.firstBar, 0, 230, view, "OnHoverEyeshadowZone", eyeshadow);
+        Tool<CollisionTriggerTool>("Tool3", ui.firstBar, 0, 160, view, "OnHoverEyelashZone", eyelash);
+        view.m_BlusherBoxEmptyTool = Tool<CollisionTriggerTool>("Tool4", ui.firstBar, 0, 90, view, "OnTool4Hover", cheek).gameObject;
+        Tool<CollisionTriggerTool>("Tool5", ui.firstBar, 0, 20, view, "OnTool5Hover", hairpin);
+        view.m_BlusherBoxFullTool = Tool<CollisionTriggerTool>("Tool6", ui.firstBar, 0, 90, view, "OnTool6Hover", cheek).gameObject;
         Obj("Smoke", view.m_BlusherBoxFullTool.transform).AddComponent<ParticleSystem>();
         view.m_BlusherBoxFullTool.SetActive(false);
-        MakeupTool(ui.firstBar, "Tool7", -50, mouth, view, "OnHoverMouthZone");
-        MakeupTool(ui.firstBar, "Tool8", -120, hand, view, "OnHoverBagZone");
-        MakeupTool(ui.firstBar, "Tool9", -190, face, view, "OnHoverFaceshadowZone");
+        Tool<CollisionTriggerTool>("Tool7", ui.firstBar, 0, -50, view, "OnHoverMouthZone", mouth);
+        Tool<CollisionTriggerTool>("Tool8", ui.firstBar, 0, -120, view, "OnHoverBagZone", hand);
+        Tool<CollisionTriggerTool>("Tool9", ui.firstBar, 0, -190, view, "OnHoverFaceshadowZone", face);
 
         ui.secondBar = Ui<RectTransform>("SecondBar", left, -120, 0);
         Transform content = ui.secondBar;
         foreach (string part in new[] { "ScrollBar", "Viewport", "Content" }) content = Ui<RectTransform>(part, content);
-        MakeupButton(ui.secondBar, "BtnBack", 0, 330, ui, "HideSecondBar");
+        Btn("BtnBack", ui.secondBar, 0, 330, ui, "HideSecondBar");
         ui.colorHairIcons = Ui<RectTransform>("ColorHairIcons", ui.transform);
         ui.blusherIcons = MakeupIcons(ui.transform, "BlusherIcons", view, "ChangeBlusher");
         ui.m_ColorMouthIcons = MakeupIcons(ui.transform, "ColorMouthIcons", view, "ChangeMouthColor");
@@ -103,10 +103,10 @@ public static partial class Scenes
         ui.btnStore = Ui<RectTransform>("BtnStore", top, -380, 100);
         Touch(ui.btnStore, ui.btnStore.gameObject.AddComponent<CommUIButtonController>(), "OnClickStore");
         ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -500, 100);
-        ui.btnProgress = (RectTransform)MakeupButton(right, "BtnProgress", 100, 300, ui, "ShowProgressPopup", null, true).transform;
-        MakeupButton(right, "BtnHat", -88, 200, ui, "ShowHatPopup", null, true);
-        MakeupButton(right, "BtnBag", -88, 100, ui, "ShowBagPopup", null, true);
-        MakeupButton(right, "BtnBlusher", -88, 0, ui, "ShowBlusgerPopup", null, true);
+        ui.btnProgress = (RectTransform)Opener("BtnProgress", right, 100, 300, ui, "ShowProgressPopup").transform;
+        Opener("BtnHat", right, -88, 200, ui, "ShowHatPopup");
+        Opener("BtnBag", right, -88, 100, ui, "ShowBagPopup");
+        Opener("BtnBlusher", right, -88, 0, ui, "ShowBlusgerPopup");
 
         // the lipstick popup: a scene object, shown by its button
         MakeupLisptickPopupController lips = Ui<MakeupLisptickPopupController>("MakeupLisptickPopup", canvas);
@@ -130,54 +130,22 @@ public static partial class Scenes
         lips.lisptickIcon = MakeupIcons(lips.transform, "LipstickIcons", lips, "ChangeLipstickColor", "Color_-1", "Color_3");
         lips.stickercolorIcons = MakeupIcons(lips.transform, "StickerIcons", lips, "ChangeMouthSticker", "Sticker_1", "Sticker_2");
         lips.tiezhiIcons = MakeupIcons(lips.transform, "DiamondIcons", lips, "AddDiamod", "Diamond_1", "Diamond_2");
-        MakeupButton(lips.container, "BtnLipstick", -450, 200, lips, "ShowSecondBar", lips.lisptickIcon);
-        MakeupButton(lips.container, "BtnSticker", -450, 100, lips, "ShowSecondBar", lips.stickercolorIcons);
-        MakeupButton(lips.container, "BtnDiamond", -450, 0, lips, "ShowSecondBar", lips.tiezhiIcons);
-        MakeupButton(lips.container, "BtnClose", 450, 300, lips, "Close");
+        Btn("BtnLipstick", lips.container, -450, 200, lips, "ShowSecondBar", lips.lisptickIcon);
+        Btn("BtnSticker", lips.container, -450, 100, lips, "ShowSecondBar", lips.stickercolorIcons);
+        Btn("BtnDiamond", lips.container, -450, 0, lips, "ShowSecondBar", lips.tiezhiIcons);
+        Btn("BtnClose", lips.container, 450, 300, lips, "Close");
         lips.gameObject.SetActive(false);
-        Button open = MakeupButton(right, "BtnLipstick", -88, -100, null, null);
-        open.onClick.AddPersistentCall(lips.gameObject, "SetActive", true);
-    }
-
-    static SpriteRenderer MakeupSprite(string name, Transform parent, float x, float y)
-    {
-        GameObject go = Obj(name, parent);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        return go.AddComponent<SpriteRenderer>();
+        Btn("BtnLipstick", right, -88, -100, lips.gameObject, "SetActive", true);
     }
 
     /// <summary>A world box the tools are dropped on, with the waypoints round it that a handler walks the tool through.</summary>
     static BoxCollider2D MakeupZone(string name, Transform parent, float x, float y, float w, float h, int points)
     {
-        GameObject go = Obj(name, parent);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(w, h);
+        BoxCollider2D box = Box(name, parent, x, y, w, h);
         for (int i = 0; i < points; i++)
-            Obj("P" + (i + 1), go.transform).transform.localPosition =
+            Obj("P" + (i + 1), box.transform).transform.localPosition =
                 new Vector3(w * 0.4f * (float)Math.Cos(i * 2 * Math.PI / points), h * 0.4f * (float)Math.Sin(i * 2 * Math.PI / points), 0);
         return box;
-    }
-
-    /// <summary>A toolbar tool dropped on a zone, its hover event wired to the view's handler with the tool as argument.</summary>
-    static CollisionTriggerTool MakeupTool(Transform bar, string name, float y, Collider2D zone, UnityEngine.Object view, string onHover)
-    {
-        Image image = Ui<Image>(name, bar, 0, y);
-        image.gameObject.AddComponent<UGUIDrag>();
-        CollisionTriggerTool tool = image.gameObject.AddComponent<CollisionTriggerTool>();
-        tool.tool_default_Image = image;
-        tool.colliders = new[] { zone };
-        tool.onHoverCollisionsEvt.AddPersistentCall(view, onHover, tool);
-        return tool;
-    }
-
-    /// <summary>A button calling the method with the argument, or with its own Transform (the Show...Popup openers).</summary>
-    static Button MakeupButton(Transform parent, string name, float x, float y, UnityEngine.Object target, string method, object arg = null, bool self = false)
-    {
-        Button button = Ui<Button>(name, parent, x, y);
-        button.gameObject.AddComponent<Image>();
-        if (target != null) button.onClick.AddPersistentCall(target, method, self ? button.transform : arg);
-        return button;
     }
 
     /// <summary>An icon bar (inactive): icons 1-3 call the handler with their number, or named icons with themselves.</summary>
@@ -188,7 +156,7 @@ public static partial class Scenes
         if (icons.Length == 0) icons = new[] { "1", "2", "3" };
         for (int i = 0; i < icons.Length; i++)
         {
-            ToolIconButton icon = Ui<ToolIconButton>(icons[i].Length > 1 ? icons[i] : "Icon" + icons[i], bar, 0, 150 - 100 * i);  // before its Button
+            ToolIconButton icon = Ui<ToolIconButton>(icons[i].Length > 1 ? icons[i] : "Icon" + icons[i], bar, 0, 150 - 100 * i);
             icon.gameObject.AddComponent<Image>();
             icon.gameObject.AddComponent<Button>().onClick.AddPersistentCall(target, method, icons[i].Length > 1 ? (object)icon.gameObject : int.Parse(icons[i]));
             Ui<Image>("Icon", icon.transform).sprite = Resources.Load<Sprite>("Level_Makeup/icons/" + name + "_" + icons[i]);

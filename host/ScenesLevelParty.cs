@@ -8,35 +8,6 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    static SpriteRenderer PartySprite(string name, Transform parent, float x = 0, float y = 0)
-    {
-        GameObject go = Obj(name, parent);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        return go.AddComponent<SpriteRenderer>();
-    }
-
-    static BoxCollider2D PartyBox(Component c, float w, float h)
-    {
-        BoxCollider2D box = c.gameObject.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(w, h);
-        return box;
-    }
-
-    static Button PartyButton(string name, Transform parent, float x, float y, Object target, string method, object arg = null)
-    {
-        Button b = Ui<Button>(name, parent, x, y);
-        b.gameObject.AddComponent<Image>();
-        b.onClick.AddPersistentCall(target, method, arg);
-        return b;
-    }
-
-    // a button whose handler takes the button itself (its GameObject, or its Transform as a popup's scale centre)
-    static Button PartySelf(Button b)
-    {
-        b.onClick.m_PersistentCalls[0].argument = b.gameObject;
-        return b;
-    }
-
     // a bar of icons (ToolIconButton + Button), icon i calls method(i + first) or, with first < 0, method(the icon)
     static RectTransform PartyIcons(string name, Transform parent, int count, Object target, string method, int first = 0)
     {
@@ -44,22 +15,11 @@ public static partial class Scenes
         bar.sizeDelta = new Vector2(150, 400);
         for (int i = 0; i < count; i++)
         {
-            Button b = PartyButton("Item_" + i, bar, 0, 150 - 100 * i, target, method, i + first);
-            if (first < 0) PartySelf(b);
+            Button b = Btn("Item_" + i, bar, 0, 150 - 100 * i, target, method, i + first);
+            if (first < 0) b.onClick.m_PersistentCalls[0].argument = b.gameObject;
             b.gameObject.AddComponent<ToolIconButton>();
         }
         return bar;
-    }
-
-    static CollisionTriggerTool PartyTool(string name, Transform bar, float y, Collider2D target, PartyDecoaViewController view, string hover)
-    {
-        Image img = Ui<Image>(name, bar, 0, y);
-        img.gameObject.AddComponent<UGUIDrag>();
-        CollisionTriggerTool tool = img.gameObject.AddComponent<CollisionTriggerTool>();
-        tool.tool_default_Image = img;
-        tool.colliders = new[] { target };
-        tool.onHoverCollisionsEvt.AddPersistentCall(view, hover, tool);
-        return tool;
     }
 
     static ParticleSystem PartyParticle(Transform parent) { return Obj("Particle", parent).AddComponent<ParticleSystem>(); }
@@ -78,33 +38,31 @@ public static partial class Scenes
         PartyDecoaViewController view = Obj("View").AddComponent<PartyDecoaViewController>();
         page.viewController = view;
         Transform stage = view.m_Container = Obj("Container", view.transform).transform;
-        view.m_Bg = PartySprite("Bg", stage);
-        BoxCollider2D bgTarget = PartyBox(view.m_Bg, 11.36f, 7.68f);
-        view.m_BgMask = PartySprite("BgMask", stage);
+        view.m_Bg = Sprite("Bg", stage);
+        BoxCollider2D bgTarget = Box(view.m_Bg, 11.36f, 7.68f);
+        view.m_BgMask = Sprite("BgMask", stage);
         view.m_BgMask.color = new Color(0, 0, 0, 0.8f);
         view.m_LightL = Obj("LightL", stage).transform;
         view.m_LightR = Obj("LightR", stage).transform;
-        PartySprite("Sprite", view.m_LightL, -3, 2).color = PartySprite("Sprite", view.m_LightR, 3, 2).color = new Color(1, 1, 1, 0);
+        Sprite("Sprite", view.m_LightL, -3, 2).color = Sprite("Sprite", view.m_LightR, 3, 2).color = new Color(1, 1, 1, 0);
         view.m_Scene1 = Obj("Scene1", stage).transform;
-        SpriteRenderer remote = PartySprite("Remote", view.m_Scene1, 1.11f, -8);
+        SpriteRenderer remote = Sprite("Remote", view.m_Scene1, 1.11f, -8);
         view.m_RemoteConttrol = remote.transform;
-        PartyBox(remote, 2, 2);
+        Box(remote, 2, 2);
         remote.gameObject.AddComponent<Button>().onClick.AddPersistentCall(view, "OnClickRemoteControl");
         Transform scene2 = view.m_Scene2 = Obj("Scene2", stage).transform;
         scene2.gameObject.SetActive(false);
-        BoxCollider2D lightTarget = PartyBox(Obj("LightSpot", scene2).transform, 4, 2);
-        lightTarget.transform.localPosition = new Vector3(0, 2.5f, 0);
+        BoxCollider2D lightTarget = Box("LightSpot", scene2, 0, 2.5f, 4, 2);
         view.m_Decorate1 = Obj("Balloons", scene2).transform;
         view.m_Decorate2 = Obj("Drum", scene2).transform;
         view.m_Decorate1.localPosition = new Vector3(-3.5f, 0.5f, 0);
         view.m_Decorate2.localPosition = new Vector3(0, -2, 0);
-        foreach (Transform d in new[] { view.m_Decorate1, view.m_Decorate2 }) PartyParticle(PartySprite("Sprite", d).transform);
-        SpriteRenderer light = PartySprite("DecorateLight", scene2);
+        foreach (Transform d in new[] { view.m_Decorate1, view.m_Decorate2 }) PartyParticle(Sprite("Sprite", d).transform);
+        SpriteRenderer light = Sprite("DecorateLight", scene2);
         light.gameObject.AddComponent<SpriteFrameAnim>().MainSprite = light;
         light.gameObject.SetActive(false);
         view.m_DecorateLight = light.transform;
-        BoxCollider2D grainTarget = PartyBox(Obj("GrainSpot", scene2).transform, 2, 3);
-        grainTarget.transform.localPosition = new Vector3(3.5f, 0.5f, 0);
+        BoxCollider2D grainTarget = Box("GrainSpot", scene2, 3.5f, 0.5f, 2, 3);
         view.m_Grains = new Transform[2];
         view.m_GrainMat = new Material[3];
         for (int i = 0; i < 3; i++) view.m_GrainMat[i] = new Material(Shader.Find("Particles/Additive")) { name = "Grain" + i };
@@ -122,10 +80,10 @@ public static partial class Scenes
         view.m_Star = Obj("Star", scene2).transform;
         PartyParticle(view.m_Star);
         view.m_Star.gameObject.SetActive(false);
-        view.bgColorSprite = PartySprite("FloorColor", scene2, 0, -3);
+        view.bgColorSprite = Sprite("FloorColor", scene2, 0, -3);
         PartyParticle(view.bgColorSprite.transform);
-        view.bgPaintSprite = PartySprite("FloorPaint", scene2, 0, -3);
-        view.m_DeskMesh = PartySprite("DeskMesh", scene2, 0, -3);
+        view.bgPaintSprite = Sprite("FloorPaint", scene2, 0, -3);
+        view.m_DeskMesh = Sprite("DeskMesh", scene2, 0, -3);
         view.m_DeskMesh.gameObject.SetActive(false);
 
         // the UI: left bars, top buttons, the progress (check list) button and the popup openers on the right
@@ -140,26 +98,26 @@ public static partial class Scenes
         Touch(ui.btnStore, ui.btnStore.gameObject.AddComponent<CommUIButtonController>(), "OnClickStore");
         ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -480, 100);
         ui.btnProgress = Ui<RectTransform>("BtnProgress", right, 100, 250);
-        Touch(ui.btnProgress, ui, "ShowChecklistPopup").onTouchClick.m_PersistentCalls[0].argument = ui.btnProgress.gameObject;
+        Touch(ui.btnProgress, ui, "ShowChecklistPopup", ui.btnProgress);
         ui.m_WhiteMask = Ui<Image>("WhiteMask", ui.transform);
         ui.m_WhiteMask.gameObject.SetActive(false);
         ui.firstBar = Ui<RectTransform>("FirstBar", left, -90);
         Ui<Image>("Bg", ui.firstBar);
-        Collider2D[] targets = { bgTarget, lightTarget, PartyBox(view.m_Decorate1, 2, 3), PartyBox(view.m_Decorate2, 2, 3), grainTarget };
-        for (int i = 1; i <= 5; i++) PartyTool("Tool" + i, ui.firstBar, 300 - 100 * i, targets[i - 1], view, "OnTool" + i + "Hover");
+        Collider2D[] targets = { bgTarget, lightTarget, Box(view.m_Decorate1, 2, 3), Box(view.m_Decorate2, 2, 3), grainTarget };
+        for (int i = 1; i <= 5; i++) Tool<CollisionTriggerTool>("Tool" + i, ui.firstBar, 0, 300 - 100 * i, view, "OnTool" + i + "Hover", targets[i - 1]);
         CollisionTriggerTool tool2 = ui.firstBar.Find("Tool2").GetComponent<CollisionTriggerTool>();
         tool2.onToolStart.AddPersistentCall(view, "OnTool2StartDrag", tool2);
         tool2.onToolEnd.AddPersistentCall(view, "OnTool2EndDrag", tool2.GetComponent<UGUIDrag>());
         ui.secondBar = Ui<RectTransform>("SecondBar", left, -120);
         Ui<RectTransform>("Content", Ui<RectTransform>("Viewport", Ui<RectTransform>("ScrollBar", ui.secondBar).transform).transform);
-        PartyButton("BtnClose", ui.secondBar, 0, 260, ui, "HideSecondBar", true);
+        Btn("BtnClose", ui.secondBar, 0, 260, ui, "HideSecondBar", true);
         ui.m_LightIcons = PartyIcons("LightIcons", ui.transform, 3, view, "ChangeBg", 1);
         ui.m_BalloonIcons = PartyIcons("BalloonIcons", ui.transform, 3, view, "ChangeBalloon");
         ui.m_DurmIcons = PartyIcons("DrumIcons", ui.transform, 3, view, "ChangeDrum");
         ui.m_GrainIcons = PartyIcons("GrainIcons", ui.transform, 3, view, "ChangeGrain");
-        PartySelf(PartyButton("BtnDecoaLight", right, -88, 150, ui, "ShowDecoaLightPopup"));
-        PartySelf(PartyButton("BtnBasket", right, -88, 50, ui, "ShowBasketPopup"));
-        PartySelf(PartyButton("BtnStar", right, -88, -50, view, "LoadStarPath"));
+        Opener("BtnDecoaLight", right, -88, 150, ui, "ShowDecoaLightPopup");
+        Opener("BtnBasket", right, -88, 50, ui, "ShowBasketPopup");
+        Opener("BtnStar", right, -88, -50, view, "LoadStarPath");
 
         // the end story: the singer's skeleton with the guitar and drum slots, shown when the five steps are done
         PartyDecoaStoryController story = Obj("Story", page.transform).AddComponent<PartyDecoaStoryController>();
@@ -175,7 +133,7 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++) drums["drum_" + i] = new RegionAttachment("drum_" + i);
         skeleton.Skin["drum_0"] = drums;
         skeleton.Slots.Add(new Slot("drum_0") { attachment = drums["drum_0"] });
-        Button skip = PartyButton("BtnSkip", canvas, 480, -300, view, "OnClickSkip");
+        Button skip = Btn("BtnSkip", canvas, 480, -300, view, "OnClickSkip");
         skip.transform.localScale = Vector3.zero;
         story.btnSkip = view.btnSkip = skip.transform;
 
@@ -191,7 +149,7 @@ public static partial class Scenes
         Transform box = floor.container = Ui<RectTransform>("Container", floor.transform);
         floor.bg = Ui<Image>("Bg", box);
         floor.bg.gameObject.layer = LayerMask.NameToLayer("UI");
-        PartyBox(floor.bg, 600, 400);
+        Box(floor.bg, 600, 400);
         floor.m_Mesh = Ui<Image>("Mesh", box);
         floor.m_Mesh.gameObject.SetActive(false);
         floor.paintCanvas = Obj("Paint", box).AddComponent<RenderTexturePainter>();
@@ -226,10 +184,10 @@ public static partial class Scenes
             t.onValueChanged.AddPersistentCall(floor, "ChangeBgColor", t.gameObject);
         }
         RectTransform[] bars = { floor.penIcons, floor.stickerIcons, floor.bgColorIcons, floor.m_DeskMeshIcons };
-        for (int i = 0; i < 4; i++) PartyButton("Tab" + i, box, -420, 150 - 100 * i, floor, "ShowSecondBar", bars[i]);
-        PartyButton("BtnClear", box, 420, 300, floor, "Clear");
-        PartyButton("BtnClose", box, 500, 300, floor, "Close");
+        for (int i = 0; i < 4; i++) Btn("Tab" + i, box, -420, 150 - 100 * i, floor, "ShowSecondBar", bars[i]);
+        Btn("BtnClear", box, 420, 300, floor, "Clear");
+        Btn("BtnClose", box, 500, 300, floor, "Close");
         floor.gameObject.SetActive(false);
-        PartyButton("BtnFloorPaint", right, -88, -150, floor.gameObject, "SetActive", true);
+        Btn("BtnFloorPaint", right, -88, -150, floor.gameObject, "SetActive", true);
     }
 }

@@ -58,17 +58,17 @@ public static partial class Scenes
         Transform left = Ui<RectTransform>("Left", ui.transform, -568, 0);
         ui.m_FristBar1 = Ui<RectTransform>("FirstBar1", left, -90, 0);
         Ui<Image>("Bg", ui.m_FristBar1);
-        Tool("Glue", ui.m_FristBar1, 100, view, "OnHoverCrashedGuitar", neck);
+        Tool<CollisionTriggerTool>("Glue", ui.m_FristBar1, 0, 100, view, "OnHoverCrashedGuitar", neck);
         ui.m_FristBar2 = Ui<RectTransform>("FirstBar2", left, -90, 0);
         Ui<Image>("Bg", ui.m_FristBar2);
-        Tool("Tool1", ui.m_FristBar2, 240, view, "OnTool1Hover", cracks);
-        Tool("Tool2", ui.m_FristBar2, 120, view, "OnTool2Hover", sling);
-        Ui<ParticleSystem>("Spray", Tool("Tool3", ui.m_FristBar2, 0, view, "OnTool3Hover", paint).transform);
-        Tool("Tool4", ui.m_FristBar2, -120, view, "OnTool4Hover", paster);
-        Tool("Tool5", ui.m_FristBar2, -240, view, "OnTool5Hover", wire);
+        Tool<CollisionTriggerTool>("Tool1", ui.m_FristBar2, 0, 240, view, "OnTool1Hover", cracks);
+        Tool<CollisionTriggerTool>("Tool2", ui.m_FristBar2, 0, 120, view, "OnTool2Hover", sling);
+        Ui<ParticleSystem>("Spray", Tool<CollisionTriggerTool>("Tool3", ui.m_FristBar2, 0, 0, view, "OnTool3Hover", paint).transform);
+        Tool<CollisionTriggerTool>("Tool4", ui.m_FristBar2, 0, -120, view, "OnTool4Hover", paster);
+        Tool<CollisionTriggerTool>("Tool5", ui.m_FristBar2, 0, -240, view, "OnTool5Hover", wire);
         ui.m_SecondBar = Ui<RectTransform>("SecondBar", left, -120, 0);
         Ui<RectTransform>("Content", Ui<RectTransform>("Viewport", Ui<RectTransform>("ScrollBar", ui.m_SecondBar)));
-        Ui<Image>("BtnClose", ui.m_SecondBar, 0, 330).gameObject.AddComponent<Button>().onClick.AddPersistentCall(ui, "HideSecondBar", true);
+        Btn("BtnClose", ui.m_SecondBar, 0, 330, ui, "HideSecondBar", true);
         ui.m_SecondBar.gameObject.SetActive(false);
         ui.m_PasterIcons = Ui<RectTransform>("PasterIcons", ui.transform, 2000, 2000);
         ui.m_PasterIcons.sizeDelta = new Vector2(120, 500);
@@ -88,7 +88,7 @@ public static partial class Scenes
         Touch(ui.btnStore, ui.btnStore.gameObject.AddComponent<CommUIButtonController>(), "OnClickStore");
         ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -240, 100);
         ui.btnProgress = Ui<RectTransform>("BtnProgress", Ui<RectTransform>("Right", ui.transform, 568, 0), 100, 250);
-        ui.btnProgress.gameObject.AddComponent<UITouchScale>().onTouchClick.AddPersistentCall(ui, "ShowChecklistPopup", ui.btnProgress);
+        Touch(ui.btnProgress, ui, "ShowChecklistPopup", ui.btnProgress);
         ui.m_WhiteMask = Ui<Image>("WhiteMask", ui.transform);
         ui.m_WhiteMask.gameObject.SetActive(false);
 
@@ -141,23 +141,8 @@ public static partial class Scenes
     /// <summary>A tool's target: a box collider on the guitar, with the points P1..Pn its tool moves along.</summary>
     static Collider2D Target(string name, Transform guitar, float x, float y, int points)
     {
-        GameObject go = Obj(name, guitar);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(0.6f, 0.6f);
-        for (int i = 1; i <= points; i++) Obj("P" + i, go.transform).transform.localPosition = new Vector3(0.1f * i - 0.3f, 0.25f - 0.1f * i, 0);
+        BoxCollider2D box = Box(name, guitar, x, y, 0.6f, 0.6f);
+        for (int i = 1; i <= points; i++) Obj("P" + i, box.transform).transform.localPosition = new Vector3(0.1f * i - 0.3f, 0.25f - 0.1f * i, 0);
         return box;
-    }
-
-    /// <summary>A bar tool: Image, UGUIDrag (tip at its centre) and CollisionTriggerTool on its targets, whose hover calls the view.</summary>
-    static CollisionTriggerTool Tool(string name, Transform bar, float y, Object view, string onHover, params Collider2D[] targets)
-    {
-        Image img = Ui<Image>(name, bar, 0, y);
-        img.gameObject.AddComponent<UGUIDrag>().triggerPos = img.transform;
-        CollisionTriggerTool tool = img.gameObject.AddComponent<CollisionTriggerTool>();
-        tool.tool_default_Image = img;
-        tool.colliders = targets;
-        tool.onHoverCollisionsEvt.AddPersistentCall(view, onHover, tool);
-        return tool;
     }
 }

@@ -47,26 +47,16 @@ public static partial class Scenes
         page.nextStory.gameObject.SetActive(false);
     }
 
-    static SpriteRenderer SpaSprite(string name, Transform parent, float x, float y, bool active = true)
-    {
-        GameObject go = Obj(name, parent);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        go.SetActive(active);
-        return go.AddComponent<SpriteRenderer>();
-    }
-
     // a spot the tools are dragged onto: a sprite with its box
     static BoxCollider2D SpaZone(string name, Transform parent, float x, float y, float w, float h)
     {
-        BoxCollider2D box = SpaSprite(name, parent, x, y).gameObject.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(w, h);
-        return box;
+        return Box(Sprite(name, parent, x, y), w, h);
     }
 
     static SpaPageViewController SpaView(SpaPageViewController view)
     {
         view.m_Container = Obj("Container", view.transform).transform;
-        view.bg = SpaSprite("Bg", view.m_Container, 0, 0);
+        view.bg = Sprite("Bg", view.m_Container);
         view.m_GirlMat = new Material(Shader.Find("Unlit/Transparent"));
 
         // the girl comes in from the right; her animation's slots are switched on and off by the steps
@@ -74,26 +64,29 @@ public static partial class Scenes
         view.m_Girl.localPosition = new Vector3(8, 0, 0);
         Transform slots = Obj("slots", Obj("AnimRoot", view.m_Girl).AddComponent<Animator>().transform).transform;
         foreach (string slot in new[] { "skirt1", "skirt2", "shirt", "red", "luanfa", "shoes" })
-            SpaSprite(slot, Obj(slot, slots).transform, 0, 0);
+            Sprite(slot, Obj(slot, slots).transform);
         foreach (string tear in new[] { "Tear1", "Tear2" }) SpaZone(tear, view.m_Girl, tear == "Tear1" ? -0.25f : 0.25f, 1.55f, 0.3f, 0.3f);
         foreach (string drop in new[] { "Water1", "Water2" }) SpaZone(drop, view.m_Girl, drop == "Water1" ? -0.8f : 0.8f, 0.3f, 0.3f, 0.3f);
         foreach (string spot in new[] { "Blood1", "Blood2" }) SpaZone(spot, view.m_Girl, spot == "Blood1" ? -0.3f : 0.3f, -1.6f, 0.3f, 0.3f);
-        view.m_Hairband = SpaSprite("Hairband", view.m_Girl, 0, 2.3f, false).transform;
-        view.m_ClothOnFloor = SpaSprite("ClothOnFloor", view.m_Container, -1.8f, -3f, false).transform;
+        view.m_Hairband = Sprite("Hairband", view.m_Girl, 0, 2.3f).transform;
+        view.m_Hairband.gameObject.SetActive(false);
+        view.m_ClothOnFloor = Sprite("ClothOnFloor", view.m_Container, -1.8f, -3f).transform;
+        view.m_ClothOnFloor.gameObject.SetActive(false);
 
         // the bag: shown by the bag tool, then the four things on the floor go into it
         view.m_BagRoot = Obj("BagRoot", view.m_Container).transform;
         view.m_BagRoot.localPosition = new Vector3(3, -1.6f, 0);
         view.m_BagRoot.gameObject.SetActive(false);
-        view.m_Bag = SpaSprite("Bag", view.m_BagRoot, 0, 0, false).transform;
-        for (int i = 1; i <= 4; i++) SpaSprite("InBagPart" + i, view.m_Bag, -0.45f + 0.3f * i, 0.3f, false);
+        view.m_Bag = Sprite("Bag", view.m_BagRoot).transform;
+        view.m_Bag.gameObject.SetActive(false);
+        for (int i = 1; i <= 4; i++) Sprite("InBagPart" + i, view.m_Bag, -0.45f + 0.3f * i, 0.3f).gameObject.SetActive(false);
         view.m_BagCollider = SpaZone("BagCollider", view.m_Bag, 0, 0, 1.2f, 1).transform;
         view.m_DragObject = new Transform[4];
         float[] floor = { -2.6f, -1.6f, 1.6f, 4.6f };
         for (int i = 0; i < 4; i++)
         {
-            SpriteRenderer item = SpaSprite("Item" + (i + 1), view.m_Container, floor[i], -3.1f);
-            item.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            SpriteRenderer item = Sprite("Item" + (i + 1), view.m_Container, floor[i], -3.1f);
+            Box(item, 0.5f, 0.5f);
             item.gameObject.AddComponent<SpriteDrag>().enabled = false;
             SpriteCollisionTriggerTool tool = item.gameObject.AddComponent<SpriteCollisionTriggerTool>();
             tool.cols = new Collider2D[] { view.m_BagCollider.GetComponent<Collider2D>() };
@@ -117,24 +110,6 @@ public static partial class Scenes
         return view;
     }
 
-    // a tool of the first bar: Image, UGUIDrag with its tip at the centre, the tool script; its fields set before the scene is switched on
-    static T SpaTool<T>(Transform bar, string name, float x, float y) where T : BaseTool
-    {
-        GameObject go = Obj(name, bar, true);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        go.AddComponent<Image>();
-        go.AddComponent<UGUIDrag>().triggerPos = go.transform;
-        return go.AddComponent<T>();
-    }
-
-    static CollisionTriggerTool SpaHoverTool(Transform bar, string name, float x, float y, Object view, string onHover, params Component[] zones)
-    {
-        CollisionTriggerTool tool = SpaTool<CollisionTriggerTool>(bar, name, x, y);
-        tool.colliders = System.Array.ConvertAll(zones, z => z.GetComponent<Collider2D>());
-        tool.onHoverCollisionsEvt.AddPersistentCall(view, onHover, tool);
-        return tool;
-    }
-
     static SpaPageUIController SpaUi(Transform canvas, SpaPageViewController view)
     {
         SpaPageUIController ui = Ui<SpaPageUIController>("UI", canvas);
@@ -148,9 +123,9 @@ public static partial class Scenes
         ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -380, 100);
         ui.btnProgress = Ui<RectTransform>("BtnProgress", right, 100, 200);
         ui.btnProgress.gameObject.AddComponent<Image>();
-        ui.btnProgress.gameObject.AddComponent<UITouchScale>().onTouchClick.AddPersistentCall(ui, "ShowChecklistPopup", ui.btnProgress);
+        Touch(ui.btnProgress, ui, "ShowChecklistPopup", ui.btnProgress);
         Image notebook = Ui<Image>("BtnNotebook", right, -88, 80);
-        notebook.gameObject.AddComponent<UITouchScale>().onTouchClick.AddPersistentCall(ui, "ShowNotebookPopup", notebook.transform);
+        Touch(notebook, ui, "ShowNotebookPopup", notebook.transform);
         ui.handTip = Ui<RectTransform>("HandTip", canvas);
         Ui<Image>("Image", ui.handTip);
         ui.handTip.gameObject.SetActive(false);
@@ -163,31 +138,31 @@ public static partial class Scenes
         RectTransform bar = ui.m_FristBar2 = Ui<RectTransform>("FristBar2", left, -90, 0);
         Ui<Image>("Bg", bar);
         Transform girl = view.m_Girl;
-        SpaHoverTool(bar, "Clothes", 0, 300, view, "OnHoverClothes", SpaZone("ClothesZone", girl, 0, 0.1f, 0.8f, 0.8f));
-        CollisionTriggerTool tissue = SpaHoverTool(bar, "Tissue", 0, 190, view, "OnHoverTear", girl.Find("Tear1"), girl.Find("Tear2"));
+        Tool<CollisionTriggerTool>("Clothes", bar, 0, 300, view, "OnHoverClothes", SpaZone("ClothesZone", girl, 0, 0.1f, 0.8f, 0.8f));
+        CollisionTriggerTool tissue = Tool<CollisionTriggerTool>("Tissue", bar, 0, 190, view, "OnHoverTear", girl.Find("Tear1"), girl.Find("Tear2"));
         tissue.onToolStart.AddPersistentCall(ui, "Tool1ShowAnim", tissue.GetComponent<UGUIDrag>());
         Image sheet = Ui<Image>("Target", tissue.transform);   // the sheet pulled out of the box, shown while dragged
         sheet.color = new Color(1, 1, 1, 0);
         tissue.GetComponent<UGUIDrag>().dragTarget = tissue.GetComponent<UGUIDrag>().triggerPos = sheet.transform;
         Ui<Image>("Image", Ui<RectTransform>("Paper", tissue.transform, 0, 17.4f));
-        SpaHoverTool(bar, "Towel", 0, 80, view, "OnHoverWater", girl.Find("Water1"), girl.Find("Water2"));
-        SpaHoverTool(bar, "Shoes", 0, -30, view, "OnTool4Hover", SpaZone("FeetZone", girl, 0, -2.9f, 1, 0.5f));
-        CollisionTriggerTool puff = SpaHoverTool(bar, "Puff", 0, -140, view, "OnHoverBlood", girl.Find("Blood1"), girl.Find("Blood2"));
+        Tool<CollisionTriggerTool>("Towel", bar, 0, 80, view, "OnHoverWater", girl.Find("Water1"), girl.Find("Water2"));
+        Tool<CollisionTriggerTool>("Shoes", bar, 0, -30, view, "OnTool4Hover", SpaZone("FeetZone", girl, 0, -2.9f, 1, 0.5f));
+        CollisionTriggerTool puff = Tool<CollisionTriggerTool>("Puff", bar, 0, -140, view, "OnHoverBlood", girl.Find("Blood1"), girl.Find("Blood2"));
         Obj("Particle", puff.transform).AddComponent<ParticleSystem>();
-        SpaHoverTool(bar, "Hairband", 0, -250, view, "OnTool1Hover", SpaZone("HairZone", girl, 0, 2.3f, 1, 0.4f));
-        SpaHoverTool(bar, "BagTool", 110, 300, view, "OnTool5Hover", SpaZone("BagZone", view.m_BagRoot, 0, 0, 1.2f, 1));
+        Tool<CollisionTriggerTool>("Hairband", bar, 0, -250, view, "OnTool1Hover", SpaZone("HairZone", girl, 0, 2.3f, 1, 0.4f));
+        Tool<CollisionTriggerTool>("BagTool", bar, 110, 300, view, "OnTool5Hover", SpaZone("BagZone", view.m_BagRoot, 0, 0, 1.2f, 1));
 
         // the foam bottle, and the shower (Tool6) that takes its place once the face is foamed
-        FoamTool foam = view.foamTool = SpaTool<FoamTool>(bar, "Foam", 110, 190);
+        FoamTool foam = view.foamTool = Tool<FoamTool>("Foam", bar, 110, 190);
         foam.checkData = new ScribbleCheckData { gridSize = new Vector2(30, 30) };
         foreach (float x in new[] { -0.4f, 0.4f }) foam.checkData.checkPoints.Add(new Vector2(x, 0));
-        foam.foamPrefab = SpaSprite("Foam", Obj("Prefabs", view.transform).transform, 0, 0).transform;
+        foam.foamPrefab = Sprite("Foam", Obj("Prefabs", view.transform).transform).transform;
         foam.foamPrefab.parent.gameObject.SetActive(false);
         foam.foamAddContainer = girl.Find("Face");
         foam.onAddComplete.AddPersistentCall(view, "OnTool5Complete", foam);
         foam.onToolStart.AddPersistentCall(ui, "Tool2ShowAnim", foam.GetComponent<UGUIDrag>());
         Ui<RectTransform>("Gai", foam.transform, 0, 17);
-        FoamCleanTool shower = SpaTool<FoamCleanTool>(bar, "Tool6", 110, 190);
+        FoamCleanTool shower = Tool<FoamCleanTool>("Tool6", bar, 110, 190);
         shower.foamTools = new[] { foam };
         shower.GetComponent<UGUIDrag>().triggerRadius = 0.5f;
         shower.onCleanComplete.AddPersistentCall(view, "OnTool6Complete", shower);

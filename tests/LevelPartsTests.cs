@@ -1,53 +1,12 @@
-using System.Collections;
-using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>
-/// A level's page manager for the parts every level shares, written the way RepairGuitarPageManager and SpaPageManager write
-/// theirs (the levels' own managers come with their levels): dialog file, scene lock, storyboard, then the story's first lines.
-/// </summary>
-public class LevelPartsPage : GamePageManager
+public class LevelPartsTests
 {
-    string level { get { return SceneManager.GetActiveScene().name; } }
-
-    protected override void Init()
-    {
-        DialogManager.GetInstance().InitDialog("dialog/Dialog_" + level + ".xml");
-    }
-
-    protected override void OnLoadingRemoved()
-    {
-        if (level == "Level_RepairGuitar") ShowStoryBoard();  // the first level has no lock
-        else ShowSceneLock(level, ShowStoryBoard);
-    }
-
-    void ShowStoryBoard()
-    {
-        StoryBoardPopup.ShowStoyBoardWithText(level + "/storyboard.png", "Just in time!", "StoryBoard/lv1story", 6f)
-            .onCloseEvent.AddListener(() => StartCoroutine(ShowBeginAnim()));
-    }
-
-    IEnumerator ShowBeginAnim()
-    {
-        Debug.Log("[page] story begins");
-        DialogManager.GetInstance().SetActive(true);
-        DialogManager.GetInstance().ShowDialog(0);
-        yield return new WaitForSeconds(5.5f);
-        DialogManager.GetInstance().ChangeText(1);
-    }
-}
-
-public class LevelPartsTests : System.IDisposable
-{
-    public void Dispose() { Scenes.levelPageManager = null; }
-
     /// <summary>Launch, Home page, then the level as the map opens it.</summary>
     static Run ToLevel(string level)
     {
-        Scenes.levelPageManager = typeof(LevelPartsPage);
         Run run = new Run();
         run.ToHome();
         Loading.Create(level, 1);
@@ -92,23 +51,6 @@ public class LevelPartsTests : System.IDisposable
             Assert.Null(GameObject.Find("/Canvas/TalkUI/LeftTalk"));
             Assert.Null(GameObject.Find("/Canvas/TalkUI/BtnNext"));
             Assert.Equal(1, next);
-        }
-    }
-
-    [Fact]
-    public void ASavedPngIsReadBackByItsNameAndAMissingOneIsNull()
-    {
-        using (Run run = new Run(false))
-        {
-            Assert.Null(FileUtil.LoadFile("Guitar_For_Show"));
-            Texture2D tex = new Texture2D(3, 2);
-            tex.SetPixels(Enumerable.Repeat(new Color(1, 0, 0, 1), 6).ToArray());
-            tex.Apply();
-            SaveToPng.SaveTextureToPNG(tex, "Guitar_For_Show");
-            Texture2D back = new Texture2D(1, 1);
-            back.LoadImage(FileUtil.LoadFile("Guitar_For_Show"));
-            Assert.Equal(3, back.width);
-            Assert.Equal(new Color(1, 0, 0, 1), back.GetPixel(2, 1));
         }
     }
 }

@@ -150,23 +150,41 @@ namespace UnityEngine
 
         static void DestroyTree(GameObject go)
         {
-            bool active = go.activeInHierarchy;
-            foreach (Transform child in go.transform.m_Children.ToArray()) DestroyTree(child.gameObject);
-            foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c, active);
+            // as Unity: every behaviour of the tree is disabled, then destroyed, and only then is any part of it gone
+            var comps = new List<KeyValuePair<Component, bool>>();
+            CollectTree(go, comps);
+            foreach (var c in comps) Disable(c.Key, c.Value);
+            foreach (var c in comps) Release(c.Key);
+            foreach (var c in comps) c.Key.m_Destroyed = c.Key.gameObject.m_Destroyed = true;
             go.m_Destroyed = true;
+        }
+
+        static void CollectTree(GameObject go, List<KeyValuePair<Component, bool>> comps)
+        {
+            foreach (Transform child in go.transform.m_Children.ToArray()) CollectTree(child.gameObject, comps);
+            bool active = go.activeInHierarchy;
+            foreach (Component c in go.m_Components.ToArray()) comps.Add(new KeyValuePair<Component, bool>(c, active));
         }
 
         static void DestroyComponent(Component c, bool active)
         {
-            if (c.m_Destroyed) return;
-            if (c is MonoBehaviour b)
-            {
-                foreach (Coroutine co in b.m_Coroutines.ToArray()) co.Stop();
-                if (active && b.m_Enabled && b.m_Awoken) Call(b, "OnDisable");
-                if (b.m_Awoken) Call(b, "OnDestroy");
-                b.m_Invokes.Clear();
-            }
+            Disable(c, active);
+            Release(c);
             c.m_Destroyed = true;
+        }
+
+        static void Disable(Component c, bool active)
+        {
+            if (c.m_Destroyed || !(c is MonoBehaviour b)) return;
+            foreach (Coroutine co in b.m_Coroutines.ToArray()) co.Stop();
+            if (active && b.m_Enabled && b.m_Awoken) Call(b, "OnDisable");
+        }
+
+        static void Release(Component c)
+        {
+            if (c.m_Destroyed || !(c is MonoBehaviour b)) return;
+            if (b.m_Awoken) Call(b, "OnDestroy");
+            b.m_Invokes.Clear();
         }
 
         /// <summary>Runs one frame of 1/60 s.</summary>
