@@ -37,4 +37,15 @@ public static partial class Scenes
         talk.gameObject.SetActive(false);
         return canvas;
     }
+
+    /// <summary>A level's page manager, with the four particles every level's steps and end play.</summary>
+    static T LevelPage<T>() where T : GamePageManager
+    {
+        T page = Obj(typeof(T).Name).AddComponent<T>();
+        page.levelfinishParticle = Obj("LevelFinishParticle", page.transform).AddComponent<ParticleSystem>();
+        page.togetherParticle = Obj("TogetherParticle", page.transform).AddComponent<ParticleSystem>();
+        page.quanpingParticle = Obj("QuanpingParticle", page.transform).AddComponent<ParticleSystem>();
+        page.quanpingsmallParticle = Obj("QuanpingSmallParticle", page.transform).AddComponent<ParticleSystem>();
+        return page;
+    }
 }

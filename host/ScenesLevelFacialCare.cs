@@ -8,12 +8,8 @@ public static partial class Scenes
     static void Level_FacialCare()
     {
         Transform canvas = LevelCommon();
-        FacialCarePageManager page = Obj("FacialCarePageManager").AddComponent<FacialCarePageManager>();
+        FacialCarePageManager page = LevelPage<FacialCarePageManager>();
         page.preLoadTextures = MapAssets(MapStreamingSprites("Level_FacialCare/bg.jpg"), StreamingTextures("Level_FacialCare/lv3body_tex.png"));
-        page.levelfinishParticle = Obj("LevelFinishParticle", page.transform).AddComponent<ParticleSystem>();
-        page.togetherParticle = Obj("TogetherParticle", page.transform).AddComponent<ParticleSystem>();
-        page.quanpingParticle = Obj("QuanpingParticle", page.transform).AddComponent<ParticleSystem>();
-        page.quanpingsmallParticle = Obj("QuanpingSmallParticle", page.transform).AddComponent<ParticleSystem>();
 
         // the view: background, the guitar picture, the zoom container with the girl and the places the tools go to
         FacialCarePageViewController view = Obj("View").AddComponent<FacialCarePageViewController>();

@@ -9,12 +9,8 @@ public static partial class Scenes
     static void Level_Makeup()
     {
         Transform canvas = LevelCommon();
-        MakeupPageManager page = Obj("MakeupPageManager").AddComponent<MakeupPageManager>();
+        MakeupPageManager page = LevelPage<MakeupPageManager>();
         page.preLoadTextures = MapAssets(MapStreamingSprites("Level_Makeup/bg.jpg"), StreamingTextures("Level_Makeup/lv2body_tex.png"));
-        page.levelfinishParticle = Obj("LevelfinishParticle").AddComponent<ParticleSystem>();
-        page.togetherParticle = Obj("TogetherParticle").AddComponent<ParticleSystem>();
-        page.quanpingParticle = Obj("QuanpingParticle").AddComponent<ParticleSystem>();
-        page.quanpingsmallParticle = Obj("QuanpingsmallParticle").AddComponent<ParticleSystem>();
         page.storyViewController = Obj("StoryView").AddComponent<MakeupStoryViewController>();
 
         // the game view, shown by StartMakeup

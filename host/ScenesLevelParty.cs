@@ -27,12 +27,8 @@ public static partial class Scenes
     static void Level_Party()
     {
         Transform canvas = LevelCommon();
-        PartyDecoaManager page = Obj("PartyDecoaManager").AddComponent<PartyDecoaManager>();
+        PartyDecoaManager page = LevelPage<PartyDecoaManager>();
         page.preLoadTextures = MapStreamingSprites("Level_Party/bg0.jpg", "Level_Party/remote.png");
-        page.levelfinishParticle = PartyParticle(page.transform);
-        page.togetherParticle = PartyParticle(page.transform);
-        page.quanpingParticle = PartyParticle(page.transform);
-        page.quanpingsmallParticle = PartyParticle(page.transform);
 
         // the view: the dark stage with the remote control (scene 1), then the lit stage with its decorations (scene 2)
         PartyDecoaViewController view = Obj("View").AddComponent<PartyDecoaViewController>();

@@ -9,17 +9,13 @@ public static partial class Scenes
     static void Level_RepairGuitar()
     {
         Transform canvas = LevelCommon();
-        RepairGuitarPageManager page = Obj("RepairGuitarPageManager").AddComponent<RepairGuitarPageManager>();
+        RepairGuitarPageManager page = LevelPage<RepairGuitarPageManager>();
         page.preLoadTextures = MapAssets(MapStreamingSprites(System.Array.ConvertAll(new[] { "bg.jpg", "Sling_broken1.png",
             "Sling_broken2.png", "GuitarBody.png", "Guitar_broken.png", "crack1.png", "crack2.png", "crack3.png", "Guitar_unbroken.png",
             "Wire.png", "Glue.png", "Sling.png" }, n => "Level_RepairGuitar/" + n)),
             StreamingTextures("Level_RepairGuitar/LevelAnim1.png", "Level_RepairGuitar/GuitarPaintPopup/Shadow.png"));
         page.m_Anim1Mat = new Material(Shader.Find("Unlit/Transparent"));
         page.bgMusic = Resources.Load<AudioClip>("Level_RepairGuitar/bgm");
-        page.levelfinishParticle = Obj("LevelFinishParticle", page.transform).AddComponent<ParticleSystem>();
-        page.togetherParticle = Obj("TogetherParticle", page.transform).AddComponent<ParticleSystem>();
-        page.quanpingParticle = Obj("QuanpingParticle", page.transform).AddComponent<ParticleSystem>();
-        page.quanpingsmallParticle = Obj("QuanpingSmallParticle", page.transform).AddComponent<ParticleSystem>();
 
         // the view (shown when the story ends): the guitar, the screenshot guitar on its own layer, and the tools' targets
         RepairGuitarViewController view = Obj("GameView").AddComponent<RepairGuitarViewController>();

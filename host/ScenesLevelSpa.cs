@@ -8,16 +8,12 @@ public static partial class Scenes
     static void Level_Spa()
     {
         Transform canvas = LevelCommon();
-        SpaPageManager page = Obj("SpaPageManager").AddComponent<SpaPageManager>();
+        SpaPageManager page = LevelPage<SpaPageManager>();
         page.preLoadTextures = MapAssets(StreamingTextures("Level_Spa/Girl.png", "Level_Spa/Anim1.png"), MapStreamingSprites(
             "Level_Spa/bg.jpg", "Level_Spa/ClothOnFloor.png", "Level_Spa/Hairband.png", "Level_Spa/Bag.png"));
         page.m_Anim1Mat = new Material(Shader.Find("Unlit/Transparent"));
         page.bgMusic = Resources.Load<AudioClip>("Level_Spa/bgm");
         page.m_NextAppBgm = Resources.Load<AudioClip>("Level_Spa/nextappbgm");
-        page.levelfinishParticle = Obj("LevelFinishParticle", page.transform).AddComponent<ParticleSystem>();
-        page.togetherParticle = Obj("TogetherParticle", page.transform).AddComponent<ParticleSystem>();
-        page.quanpingParticle = Obj("QuanpingParticle", page.transform).AddComponent<ParticleSystem>();
-        page.quanpingsmallParticle = Obj("QuanpingSmallParticle", page.transform).AddComponent<ParticleSystem>();
 
         // the stories: an animation and a skip button; the view of the game is shown when the story ends
         Transform level = Obj("Level").transform;
