@@ -58,6 +58,7 @@ public class MakeupTests
             Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
             run.Saw("[scene] MapPage loaded");
             Assert.True(GameHost.Find("/Map/Container/Roads/L3").GetComponent<Collider2D>().enabled);
+            run.NotSaw("Error:");  // no throw on the way, e.g. when the first bar hides with the dryer in it
         }
     }
 

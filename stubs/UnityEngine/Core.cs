@@ -238,12 +238,13 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
-            Collect(transform, includeInactive, list);
+            Collect(transform, includeInactive, list, true);
             return list.ToArray();
         }
-        void Collect<T>(Transform t, bool includeInactive, List<T> list)
+        // as in Unity: the object called on is always searched, inactive children only with includeInactive
+        void Collect<T>(Transform t, bool includeInactive, List<T> list, bool self = false)
         {
-            if (!includeInactive && !t.gameObject.activeInHierarchy && !t.gameObject.m_IsAsset) return;
+            if (!self && !includeInactive && !t.gameObject.activeInHierarchy && !t.gameObject.m_IsAsset) return;
             list.AddRange(Live(t.gameObject).OfType<T>());
             foreach (Transform c in t.m_Children) Collect(c, includeInactive, list);
         }
