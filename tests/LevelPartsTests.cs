@@ -53,4 +53,20 @@ public class LevelPartsTests
             Assert.Equal(1, next);
         }
     }
+
+    [Fact]
+    public void DialogFileWithACommentLoadsEvenWhenALineIsAskedBeforeItIsRead()
+    {
+        using (Run run = ToLevel("Level_RepairGuitar"))
+        {
+            run.Do("wait 3");   // the guitar's 13 lines loaded
+            DialogManager dialog = DialogManager.GetInstance();
+            dialog.InitDialog("dialog/Dialog_Level_Party.xml");
+            dialog.ChangeText(0);   // in the same frame, before the file is read
+            run.Do("wait 0.5");
+            dialog.ShowDialog(13);   // the party's first line, after the guitar's
+            run.Do("wait 0.5");
+            Assert.Equal("The stage looks amazing! Thank you for decorating it!", Get<Text>("/Canvas/Dialog/LeftContentTxt").text);
+        }
+    }
 }

@@ -141,6 +141,7 @@ public class PaintTests
             Assert.Equal(0f, painter.renderTexture.GetPixel(100, 10).a);
             Assert.Equal(0.2f, pen.check.Progress, 3);   // the 40 px band over 2 of the 10 rows of cells
             Assert.Equal(new Vector3(-300, 0, 0), pen.transform.localPosition);
+            Assert.Equal(6, painter.GetComponent<MeshFilter>().sharedMesh.triangles.Length);   // its own quad shows the canvas
         }
     }
 

@@ -102,6 +102,10 @@ public class ToolTests
             Assert.Equal(0, face.childCount);
             Assert.Equal(1, cleaned);
             Assert.Equal(1, added);
+
+            foam.ResetStatus();   // a new round: foam over all again completes again
+            run.Do("drag /Canvas/Foam 700 384 40", "wait 0.5");
+            Assert.Equal(2, added);
         }
     }
 

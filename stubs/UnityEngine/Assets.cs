@@ -257,6 +257,9 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Bounds bounds { get; set; }
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public int[] triangles { get; set; } = new int[0];
     }
 }
 

@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         internal bool m_Destroyed;
         internal bool m_DontDestroy;
+        internal bool m_IsAsset;
         static int s_NextId;
         readonly int m_Id = ++s_NextId;
         string m_Name = "";
@@ -64,6 +65,11 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             if (IsNull(obj)) return;
+            if (obj.m_IsAsset && !allowDestroyingAssets)
+            {
+                Debug.LogError("Destroying assets is not permitted to avoid data loss: " + obj);
+                return;
+            }
             Engine.DestroyNow(obj);
         }
         public static void DontDestroyOnLoad(Object target)
@@ -90,7 +96,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
-        internal bool m_IsAsset;
         Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }

@@ -133,7 +133,7 @@ namespace UnityEngine
 
     // Reads a "file://" URL or a plain path. Never finishes in the frame it was made in: it is done when
     // polled in a later frame. A missing .png/.jpg is served as the blank placeholder image.
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly string m_Url;
         readonly int m_StartFrame;
@@ -181,6 +181,8 @@ namespace UnityEngine
         }
 
         public string error => m_Error;
+
+        public void Dispose() { m_Bytes = null; }
 
         public byte[] bytes => m_Bytes;
 

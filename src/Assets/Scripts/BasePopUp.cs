@@ -115,6 +115,7 @@ public class BasePopUp : MonoBehaviour
                         if (rr.isDone)
                         {
                             loadedTexture2D[asset.path] = rr.asset as Texture2D;
+                            BasePageManager.resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -126,6 +127,7 @@ public class BasePopUp : MonoBehaviour
                         if (rr.isDone)
                         {
                             loadedSprite[asset.path] = rr.asset as Sprite;
+                            BasePageManager.resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -137,7 +139,12 @@ public class BasePopUp : MonoBehaviour
                         {
                             loadedSprite[asset.path + "/" + sprites[s].name] = sprites[s];
                         }
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        BasePageManager.resourcesAssets.AddRange(sprites);
+                        if (sprites.Length > 0)
+                        {
+                            loadedTexture2D[asset.path] = sprites[0].texture;
+                            BasePageManager.resourcesAssets.Add(sprites[0].texture);
+                        }
                     }
                     break;
             }
@@ -347,7 +354,7 @@ public class BasePopUp : MonoBehaviour
     {
         foreach (Sprite sprite in loadedSprite.Values)
         {
-            if (sprite != null)
+            if (sprite != null && !BasePageManager.resourcesAssets.Remove(sprite))
             {
                 if (sprite.textureRect.width == sprite.texture.width &&
                     sprite.textureRect.height == sprite.texture.height)
@@ -358,7 +365,7 @@ public class BasePopUp : MonoBehaviour
         }
         foreach (Texture2D t2d in loadedTexture2D.Values)
         {
-            if (t2d != null)
+            if (t2d != null && !BasePageManager.resourcesAssets.Remove(t2d))
             {
                 DestroyImmediate(t2d);
             }

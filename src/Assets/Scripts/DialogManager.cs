@@ -33,6 +33,7 @@ public class DialogManager : MonoBehaviour {
 
 	int m_DialogIndex = -1;
 	bool m_Enable = true;
+	Coroutine m_DialogCoroutine;
 
 	void Awake( ) {
 		Instance = this;
@@ -63,12 +64,13 @@ public class DialogManager : MonoBehaviour {
 		while( !www.isDone ) {
 			yield return www;
 			string allText = www.text;
-			xml.LoadXml(www.text);
+			xml.Load(XmlReader.Create(new System.IO.StringReader(www.text), set));
 			ParseXml(xml);
 
 
 			m_Enable = true;
 		}
+		www.Dispose();
 	}
 
 	public void ParseXml(XmlDocument xml) {
@@ -87,7 +89,7 @@ public class DialogManager : MonoBehaviour {
 				foreach (XmlElement child in dialogNodeList) {
 					DialogData dialogData = new DialogData( );
 					dialogData.m_SoundFilePath = child.GetAttribute("sound");
-					dialogData.m_Duration = float.Parse(child.GetAttribute("duration"));
+					dialogData.m_Duration = float.Parse(child.GetAttribute("duration"), System.Globalization.CultureInfo.InvariantCulture);
 					dialogData.m_HeadIcon = child.GetAttribute("head_icon");
 					dialogData.m_Name = child.GetAttribute("name");
 					string displayType = child.GetAttribute("display_type");
@@ -154,17 +156,17 @@ public class DialogManager : MonoBehaviour {
 	}
 
 	public void ShowDialog(int index) {
-		StopAllCoroutines( );
+		if (m_DialogCoroutine != null) StopCoroutine( m_DialogCoroutine );
 		if (!m_Enable) {
 			return;
 		}
 		HideAll( );
-		StartCoroutine( ShowDialogByIndex( index ));
+		m_DialogCoroutine = StartCoroutine( ShowDialogByIndex( index ));
 	}
 
 	public void ChangeText(int index) {
-		StopAllCoroutines( );
-		StartCoroutine( ShowDialogOnlyCHangeText( index ));
+		if (m_DialogCoroutine != null) StopCoroutine( m_DialogCoroutine );
+		m_DialogCoroutine = StartCoroutine( ShowDialogOnlyCHangeText( index ));
 	}
 
 	IEnumerator ShowDialogOnlyCHangeText(int index) {

@@ -145,6 +145,7 @@ public abstract class GamePageManager : BasePageManager {
 		SoundMapData soundData = null;
 		if (m_SoundMap.TryGetValue(soundMapName, out soundData)) {
 			soundData.m_SoundList = snd;
+			soundData.m_PlayInterval = playInterval;
 		} else {
 			soundData = new SoundMapData(snd, playInterval);
 			m_SoundMap.Add(soundMapName, soundData);

@@ -45,6 +45,8 @@ public class GameTipPopUpController : MonoBehaviour
     {
         enabled = false;
 
+        mask.DOKill();
+        container.DOKill();
         mask.DOFade(0, .25f);
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_close");
         container.DOScale(Vector3.zero, .3f).SetEase(Ease.InBack).OnComplete(() =>

@@ -71,6 +71,7 @@ public class ResManager : MonoBehaviour
         {
             Debug.LogError("ResManager load " + path + " error: " + www.error);
         }
+        www.Dispose();
         if (callBack != null)
             callBack(t);
     }

@@ -35,6 +35,7 @@ public class SpriteDrag : MonoBehaviour {
 	public event Action<SpriteDrag> OnTweenBackAction;
 
 	private bool m_isDragging = false;
+	public bool isDragging { get { return m_isDragging; } }
 	private bool m_isFollowing = false;
 	private bool m_isHovering = false;
 	private Vector3 m_grabOffset;

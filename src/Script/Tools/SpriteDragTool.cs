@@ -209,6 +209,7 @@ public class SpriteDragTool : MonoBehaviour {
 
 	private void OnDisable()
 	{
-		OnEndDragAction(null);
+		if (m_drag && m_drag.isDragging)
+			OnEndDragAction(null);
 	}
 }

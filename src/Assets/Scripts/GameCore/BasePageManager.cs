@@ -18,6 +18,10 @@ public class BasePageManager : MonoBehaviour
     public static Dictionary<string, Texture2D> cachedTexture2D = new Dictionary<string, Texture2D>();
     public static Dictionary<string, object> sharedData = new Dictionary<string, object>();
     /// <summary>
+    /// 从Resources载入的资源(每载入一次记一次)，是项目里的资源，不能销毁
+    /// </summary>
+    public static List<UnityEngine.Object> resourcesAssets = new List<UnityEngine.Object>();
+    /// <summary>
     /// 背景音乐
     /// </summary>
     public AudioClip bgMusic;
@@ -90,6 +94,7 @@ public class BasePageManager : MonoBehaviour
                             if (rr.isDone)
                             {
                                 cachedTexture2D[asset.path] = rr.asset as Texture2D;
+                                resourcesAssets.Add(rr.asset);
                             }
                         }
                     }
@@ -100,6 +105,7 @@ public class BasePageManager : MonoBehaviour
                         if (rr.isDone)
                         {
                             loadedTexture2D[asset.path] = rr.asset as Texture2D;
+                            resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -113,6 +119,7 @@ public class BasePageManager : MonoBehaviour
                             if (rr.isDone)
                             {
                                 cachedSprite[asset.path] = rr.asset as Sprite;
+                                resourcesAssets.Add(rr.asset);
                             }
                         }
                     }
@@ -123,6 +130,7 @@ public class BasePageManager : MonoBehaviour
                         if (rr.isDone)
                         {
                             loadedSprite[asset.path] = rr.asset as Sprite;
+                            resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -136,7 +144,12 @@ public class BasePageManager : MonoBehaviour
                             {
                                 cachedSprite[asset.path + "/" + sprits[i].name] = sprits[i];
                             }
-                            cachedTexture2D[asset.path] = sprits[0].texture;
+                            resourcesAssets.AddRange(sprits);
+                            if (sprits.Length > 0)
+                            {
+                                cachedTexture2D[asset.path] = sprits[0].texture;
+                                resourcesAssets.Add(sprits[0].texture);
+                            }
                         }
                     }
                     else if (!loadedTexture2D.ContainsKey(asset.path))
@@ -146,13 +159,22 @@ public class BasePageManager : MonoBehaviour
                         {
                             loadedSprite[asset.path + "/" + sprits[i].name] = sprits[i];
                         }
-                        loadedTexture2D[asset.path] = sprits[0].texture;
+                        resourcesAssets.AddRange(sprits);
+                        if (sprits.Length > 0)
+                        {
+                            loadedTexture2D[asset.path] = sprits[0].texture;
+                            resourcesAssets.Add(sprits[0].texture);
+                        }
                     }
                     break;
                 default:
                     break;
             }
             m_loadIndex++;
+            if (m_loadIndex == m_loadTotal)
+            {
+                PreLoadComplete();
+            }
         }
         else
         {
@@ -246,6 +268,10 @@ public class BasePageManager : MonoBehaviour
                     }
                 }, false);
             }
+            else if (++m_loadIndex == m_loadTotal)
+            {
+                PreLoadComplete();
+            }
         }
     }
 
@@ -269,7 +295,7 @@ public class BasePageManager : MonoBehaviour
     {
         foreach (var item in loadedSprite.Values)
         {
-            if (item != null)
+            if (item != null && !resourcesAssets.Remove(item))
             {
                 if (item.textureRect.width == item.texture.width && item.textureRect.height == item.texture.height)
                     DestroyImmediate(item);
@@ -277,7 +303,7 @@ public class BasePageManager : MonoBehaviour
         }
         foreach (var item in loadedTexture2D.Values)
         {
-            if (item != null)
+            if (item != null && !resourcesAssets.Remove(item))
                 DestroyImmediate(item);
         }
         loadedSprite.Clear();
@@ -288,7 +314,7 @@ public class BasePageManager : MonoBehaviour
     {
         foreach (var item in cachedSprite.Values)
         {
-            if (item != null)
+            if (item != null && !resourcesAssets.Remove(item))
             {
                 if (item.textureRect.width == item.texture.width && item.textureRect.height == item.texture.height)
                     DestroyImmediate(item);
@@ -296,7 +322,7 @@ public class BasePageManager : MonoBehaviour
         }
         foreach (var item in cachedTexture2D.Values)
         {
-            if (item != null)
+            if (item != null && !resourcesAssets.Remove(item))
                 DestroyImmediate(item);
         }
         cachedSprite.Clear();

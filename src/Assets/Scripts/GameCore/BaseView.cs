@@ -50,6 +50,7 @@ public class BaseView : MonoBehaviour
                         if (rr.isDone)
                         {
                             loadedTexture2D[asset.path] = rr.asset as Texture2D;
+                            BasePageManager.resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -61,6 +62,7 @@ public class BaseView : MonoBehaviour
                         if (rr.isDone)
                         {
                             loadedSprite[asset.path] = rr.asset as Sprite;
+                            BasePageManager.resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -72,7 +74,12 @@ public class BaseView : MonoBehaviour
                         {
                             loadedSprite[asset.path + "/" + sprits[i].name] = sprits[i];
                         }
-                        loadedTexture2D[asset.path] = sprits[0].texture;
+                        BasePageManager.resourcesAssets.AddRange(sprits);
+                        if (sprits.Length > 0)
+                        {
+                            loadedTexture2D[asset.path] = sprits[0].texture;
+                            BasePageManager.resourcesAssets.Add(sprits[0].texture);
+                        }
                     }
                     break;
                 default:
@@ -157,7 +164,7 @@ public class BaseView : MonoBehaviour
     {
         foreach (var item in loadedSprite.Values)
         {
-            if (item != null)
+            if (item != null && !BasePageManager.resourcesAssets.Remove(item))
             {
                 if (item.textureRect.width == item.texture.width && item.textureRect.height == item.texture.height)
                     DestroyImmediate(item);
@@ -165,7 +172,7 @@ public class BaseView : MonoBehaviour
         }
         foreach (var item in loadedTexture2D.Values)
         {
-            if (item != null)
+            if (item != null && !BasePageManager.resourcesAssets.Remove(item))
                 DestroyImmediate(item);
         }
         loadedSprite.Clear();

@@ -25,6 +25,7 @@ public class ScribbleTool : BaseTool {
     public UnityEvent OnCheckComplete;
 
     private bool m_SendComplete;
+    private Coroutine m_FadeCoroutine;
 
     private Vector3 m_cacheHandPos;
     private bool m_isMouseMoved;
@@ -119,8 +120,8 @@ public class ScribbleTool : BaseTool {
     }
     public override void ResetStatus() {
         if (!keepStatus) {
-            StopCoroutine(FadeOutPaintCanvas());
-            StartCoroutine(FadeOutPaintCanvas());
+            if (m_FadeCoroutine != null) StopCoroutine(m_FadeCoroutine);
+            m_FadeCoroutine = StartCoroutine(FadeOutPaintCanvas());
             m_SendComplete = false;
         }
         DisableCurrentScribbleTool();

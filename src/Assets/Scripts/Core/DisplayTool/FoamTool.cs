@@ -80,11 +80,11 @@ public class FoamTool : BaseTool
         }
         if (dragingToolSound && !string.IsNullOrEmpty(m_dragingToolSoundId))
         {
-            AudioManager.Instance.StopMusicByPath(m_dragingToolSoundId);
+            AudioManager.Instance.StopMusicByGUID(m_dragingToolSoundId);
         }
         if (!string.IsNullOrEmpty(m_hoverSoundId))
         {
-            AudioManager.Instance.StopMusicByPath(m_hoverSoundId);
+            AudioManager.Instance.StopMusicByGUID(m_hoverSoundId);
             m_hoverSoundId = null;
         }
         if (tool_default_Image)
@@ -235,10 +235,12 @@ public class FoamTool : BaseTool
 
     public void ClearFoamData() {
         foamsDictionary.Clear();
+        m_isComplete = false;
     }
 
     void OnDisable()
     {
-        OnDragToolEnd(m_drag, null);
+        if (m_drag && m_drag.isDragging)
+            OnDragToolEnd(m_drag, null);
     }
 }

@@ -709,17 +709,17 @@ public class BaseTool : MonoBehaviour, IDragHandler,IPointerClickHandler,IEndDra
         {
             RectTransform rtCache = tool_default_SpriteRender.GetComponent<RectTransform>();
 
-            s.Append(rtCache.DOLocalMoveY(curPosY + jumpHeight, 0.1f));
-            s.Append(rtCache.DOLocalMoveY(curPosY, 0.1f));
-            s.Append(rtCache.DOLocalMoveY(curPosY + jumpHeight / 2f, 0.1f));
-            s.Append(rtCache.DOLocalMoveY(curPosY, 0.1f));
+            s.Append(rtCache.DOAnchorPosY(curPosY + jumpHeight, 0.1f));
+            s.Append(rtCache.DOAnchorPosY(curPosY, 0.1f));
+            s.Append(rtCache.DOAnchorPosY(curPosY + jumpHeight / 2f, 0.1f));
+            s.Append(rtCache.DOAnchorPosY(curPosY, 0.1f));
         }
         else
         {
-            s.Append(tool_default_Image.rectTransform.DOLocalMoveY(curPosY + jumpHeight, 0.1f));
-            s.Append(tool_default_Image.rectTransform.DOLocalMoveY(curPosY, 0.1f));
-            s.Append(tool_default_Image.rectTransform.DOLocalMoveY(curPosY + jumpHeight / 2f, 0.1f));
-            s.Append(tool_default_Image.rectTransform.DOLocalMoveY(curPosY, 0.1f));
+            s.Append(tool_default_Image.rectTransform.DOAnchorPosY(curPosY + jumpHeight, 0.1f));
+            s.Append(tool_default_Image.rectTransform.DOAnchorPosY(curPosY, 0.1f));
+            s.Append(tool_default_Image.rectTransform.DOAnchorPosY(curPosY + jumpHeight / 2f, 0.1f));
+            s.Append(tool_default_Image.rectTransform.DOAnchorPosY(curPosY, 0.1f));
         }
         s.OnComplete(() =>
         {
