@@ -122,7 +122,7 @@ public class GameHost
                 break;
             case "drag":
                 GameObject go = Find(a[1]);
-                Vector2 to = a[2] == "to" ? EventSystem.ScreenPosition(Find(a[3])) : new Vector2(float.Parse(a[2]), float.Parse(a[3]));
+                Vector2 to = a[2] == "to" ? EventSystem.ScreenPosition(Find(a[3])) : new Vector2(float.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(a[3], System.Globalization.CultureInfo.InvariantCulture));
                 int steps = a.Length > 4 ? int.Parse(a[4]) : 20;
                 EventSystem.Drag(go, to, steps);
                 Engine.Step();
@@ -135,7 +135,7 @@ public class GameHost
                 Engine.Step();
                 break;
             case "mouse":
-                Input.SetMouse(new Vector3(float.Parse(a[1]), float.Parse(a[2]), 0), a[3] == "down");
+                Input.SetMouse(new Vector3(float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), 0), a[3] == "down");
                 Engine.Step();
                 break;
             case "tap":

@@ -98,7 +98,7 @@ public static partial class Scenes
         Touch(ui.btnHome, ui.btnHome.gameObject.AddComponent<CommUIButtonController>(), "OnClickMapButton");
         ui.btnStore = Ui<RectTransform>("BtnStore", top, -380, 100);
         Touch(ui.btnStore, ui.btnStore.gameObject.AddComponent<CommUIButtonController>(), "OnClickStore");
-        ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -500, 100);
+        ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -260, 100);
         ui.btnProgress = (RectTransform)Opener("BtnProgress", right, 100, 300, ui, "ShowProgressPopup").transform;
         Opener("BtnHat", right, -88, 200, ui, "ShowHatPopup");
         Opener("BtnBag", right, -88, 100, ui, "ShowBagPopup");

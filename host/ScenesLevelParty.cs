@@ -92,7 +92,7 @@ public static partial class Scenes
         Touch(ui.btnHome, ui.btnHome.gameObject.AddComponent<CommUIButtonController>(), "OnClickMapButton");
         ui.btnStore = Ui<RectTransform>("BtnStore", top, -360, 100);
         Touch(ui.btnStore, ui.btnStore.gameObject.AddComponent<CommUIButtonController>(), "OnClickStore");
-        ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -480, 100);
+        ui.btnMoregame = Ui<RectTransform>("BtnMoregame", top, -240, 100);
         ui.btnProgress = Ui<RectTransform>("BtnProgress", right, 100, 250);
         Touch(ui.btnProgress, ui, "ShowChecklistPopup", ui.btnProgress);
         ui.m_WhiteMask = Ui<Image>("WhiteMask", ui.transform);

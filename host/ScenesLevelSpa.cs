@@ -75,7 +75,7 @@ public static partial class Scenes
         view.m_BagRoot.gameObject.SetActive(false);
         view.m_Bag = Sprite("Bag", view.m_BagRoot).transform;
         view.m_Bag.gameObject.SetActive(false);
-        for (int i = 1; i <= 4; i++) Sprite("InBagPart" + i, view.m_Bag, -0.45f + 0.3f * i, 0.3f).gameObject.SetActive(false);
+        for (int i = 1; i <= 4; i++) Sprite("InBagPart" + i, view.m_Bag, -0.45f + 0.3f * (i - 1), 0.3f).gameObject.SetActive(false);
         view.m_BagCollider = SpaZone("BagCollider", view.m_Bag, 0, 0, 1.2f, 1).transform;
         view.m_DragObject = new Transform[4];
         float[] floor = { -2.6f, -1.6f, 1.6f, 4.6f };
