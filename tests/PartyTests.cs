@@ -112,6 +112,19 @@ public class PartyTests
             run.Do("wait 5");
             Assert.True(Page.STEP_3);
             run.Saw("[anim] Basket: FoodFadeIn");
+
+            // a broom hover with no leaf under it sweeps nothing and leaves the broom free for the next leaf
+            BoxCollider2D leaf = new GameObject("Leaf").AddComponent<BoxCollider2D>();
+            GameObject broom = new GameObject("Broom");
+            broom.SetActive(false);
+            broom.AddComponent<ParticleSystem>();
+            SpriteCollisionTriggerTool tool = broom.AddComponent<SpriteCollisionTriggerTool>();
+            tool.cols = new Collider2D[] { leaf };
+            tool.onHover.AddListener(() => Page.viewController.OnBesomHover(tool));
+            Page.viewController.OnBesomHover(tool);
+            run.Do("wait 0.1");
+            broom.SendMessage("OnToolHover", new Collider2D[] { leaf });
+            Assert.False(leaf.enabled);
         }
     }
 

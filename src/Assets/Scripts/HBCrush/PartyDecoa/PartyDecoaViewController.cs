@@ -510,7 +510,8 @@ public class PartyDecoaViewController : BaseView {
 	public IEnumerator PlayCleanAnim(SpriteCollisionTriggerTool tool)
 	{
 		if(tool.hoverCollider2D == null){
-			yield return null;
+			m_IsInClean = false;
+			yield break;
 		}
 		Collider2D collider = tool.hoverCollider2D;
 		collider.enabled = false;
