@@ -522,7 +522,7 @@ public class PartyDecoaViewController : BaseView {
 		
 		yield return new WaitForSeconds(0.2f);
 
-		collider.transform.DOLocalMoveX(collider.transform.position.x + 15,2f);
+		collider.transform.DOLocalMoveX(collider.transform.localPosition.x + 15,2f);
 		collider.transform.DOLocalRotate(new Vector3(0,0,5),0.2f);
 		tool.transform.GetComponentInChildren<ParticleSystem>().Stop();
 		yield return new WaitForSeconds(0.2f);
