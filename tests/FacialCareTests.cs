@@ -140,6 +140,14 @@ public class FacialCareTests
             run.Do("drag " + Popup + "Tool to " + Popup + "Lashes/Lash4/Hit 150", "wait 3");
             Assert.True(Page.STEP_5 && Shown(Girl + "Eyelash"));
             Assert.False(Shown("/Canvas/MakeEyelashPopup(Clone)"));
+
+            // the first bar brought back (as the eyebrow plate does) blocks input while it slides in, and only then
+            Assert.Empty(Object.FindObjectsOfType<BlockLayer>());
+            Page.uiController.ShowFirstBar();
+            run.Do("wait 0.5");
+            Assert.Single(Object.FindObjectsOfType<BlockLayer>());
+            run.Do("wait 1");
+            Assert.Empty(Object.FindObjectsOfType<BlockLayer>());
         }
     }
 }

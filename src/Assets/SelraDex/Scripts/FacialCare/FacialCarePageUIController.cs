@@ -129,7 +129,6 @@ public class FacialCarePageUIController : MonoBehaviour {
         {
             BlockLayer.Remove(0);
         });
-        BlockLayer.Remove(0);
     }
 
     public void HideFirstBar()
