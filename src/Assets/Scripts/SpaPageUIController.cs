@@ -138,8 +138,6 @@ public class SpaPageUIController : MonoBehaviour {
 
 			BlockLayer.Remove();
 		});
-
-		BlockLayer.Remove();
 	}
 
 	public void HideFirstBar2() {
