@@ -176,7 +176,6 @@ public class RepairGuitarUIController : MonoBehaviour {
         m_FristBar2.DOAnchorPosX(85f, 0.4f).SetDelay(0.9f).SetEase(Ease.OutBack).OnComplete(() => {
             BlockLayer.Remove();
         });
-        BlockLayer.Remove();
     }
 
     public void HideFirstBar2() {
