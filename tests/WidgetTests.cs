@@ -169,6 +169,14 @@ public class WidgetTests
             }
             Assert.Equal(new[] { "Level_Party/decoalight/light2.png", "Level_Party/decoalight/light2_shine.png",
                 "Level_Party/decoalight/light2.png" }, seen);
+
+            // frames given in the inspector, with nothing to load, play as they are
+            SpriteRenderer given = new GameObject("Light").AddComponent<SpriteRenderer>();
+            SpriteFrameAnim still = given.gameObject.AddComponent<SpriteFrameAnim>();
+            still.m_Frames = new[] { anim.m_Frames[1], anim.m_Frames[0] };
+            still.CanPlay = true;
+            run.Do("wait 0.55");
+            Assert.Equal("Level_Party/decoalight/light2.png", Frame(given.sprite));
         }
     }
 

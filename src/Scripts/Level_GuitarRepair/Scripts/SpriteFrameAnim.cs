@@ -38,7 +38,7 @@ public class SpriteFrameAnim : MonoBehaviour
         if (m_UseLoadFrame && !m_IsLoad)
             return;
 
-        if (CanPlay && m_IsLoad)
+        if (CanPlay)
         {
             PastTime += Time.deltaTime;
             if (PastTime > FrameTime)
