@@ -99,6 +99,7 @@ public class SpriteFrameAnim : MonoBehaviour
     {
         m_FramesPath = path;
         m_IsLoad = false;
+        CurrentFrameIndex = 0;
         StartCoroutine(LoadSprite());
         CanPlay = true;
     }
