@@ -88,6 +88,7 @@ public class SpriteFrameAnim : MonoBehaviour
                 else
                 {
                     Debug.LogError("SpriteFrameAnim load sprite error!");
+                    m_IsLoad = ++index >= m_FramesPath.Length;
                 }
             }), false);
         }
