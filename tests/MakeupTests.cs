@@ -94,6 +94,21 @@ public class MakeupTests
             Assert.Null(GameObject.Find("/Canvas/MakeupHatPopup(Clone)"));
             run.Saw("[anim] AnimRoot: Change_To_Pose2");
             Assert.True(MakeupPageManager.Instance.STEP_1);
+
+            // the ring popup's end, all its parts placed (nothing in the level opens it): the parts go 100 down from where they are
+            GameObject ring = new GameObject("RingPopup");
+            ring.SetActive(false);
+            ring.transform.SetParent(GameHost.Find("/Canvas").transform, false);
+            RingPopupController pop = ring.AddComponent<RingPopupController>();
+            pop.enabled = false;
+            pop.topParts = new GameObject("TopParts").transform;
+            pop.topParts.SetParent(ring.transform, false);
+            pop.topParts.localPosition = new Vector3(0, 150, 0);
+            MakeupPageManager.Instance.ringParticle = MakeupPageManager.Instance.togetherParticle;
+            ring.SetActive(true);
+            pop.StartCoroutine("Complete");
+            run.Do("wait 1.5");
+            Assert.Equal(50, pop.topParts.localPosition.y, 3);
         }
     }
 

@@ -152,7 +152,7 @@ public class RingPopupController : BasePopUp
         AudioManager.Instance.PlaySoundEffect("Level_Makeup/shiningmagic");
         AudioManager.Instance.PlaySoundEffect("Level_Makeup/lv1_2");
         topParts.DOScale(1.2f, 1);
-        topParts.DOLocalMoveY(topParts.position.y - 100, 1);
+        topParts.DOLocalMoveY(topParts.localPosition.y - 100, 1);
         MakeupPageManager.Instance.ringParticle.Play();
         AudioManager.Instance.PlaySoundEffect("UI/Star_Dust_SFX");
         yield return new WaitForSeconds(2.4f);
