@@ -61,7 +61,7 @@ public class GuitarPuzzlePopup : BasePopUp
 		m_TopParts = m_SelectedStyleRoot.Find ("TopPartPoints");
 		m_Unbroken = m_SelectedStyleRoot.Find ("Top");
 		int partCount = 5;
-		m_LoadCount = partCount + 1;
+		m_LoadCount = partCount * 2 + 1;
 		string filePath = "Level_RepairGuitar/GuitarPuzzle/";
 		StartCoroutine (LoadSpriteAndReplace(filePath + "Guitar.png", m_Unbroken.GetComponent<Image> (), LoadCallback));
 		for (int i = 1; i <= partCount; i++) {
