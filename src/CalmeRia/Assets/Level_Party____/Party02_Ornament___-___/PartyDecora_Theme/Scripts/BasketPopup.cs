@@ -94,7 +94,7 @@ public class BasketPopup : BasePopUp
         m_TopParts = styleRoot.Find("TopPartPoints");
         m_Unbroken = styleRoot.Find("Top");
         int partCount = 5;
-        m_LoadCount = partCount + 1;
+        m_LoadCount = partCount * 2 + 1;
         string path = "Level_Party/basket/";
         StartCoroutine(LoadSpriteAndReplace(path + "basket.png", m_Unbroken.GetComponent<Image>(), LoadCallback));
         for (int i = 1; i <= partCount; i++)
