@@ -58,6 +58,21 @@ namespace Spine
 
         public float Y { get { return y; } set { y = value; } }
 
+        /// <summary>The corners' places (bottom-left, top-left, top-right, bottom-right, x then y) from the size, scale, rotation and
+        /// position, as Spine computes them.</summary>
+        public void UpdateOffset()
+        {
+            float x1 = -Width * 0.5f * ScaleX, y1 = -Height * 0.5f * ScaleY, x2 = -x1, y2 = -y1;
+            double r = Rotation * Math.PI / 180;
+            float cos = (float)Math.Cos(r), sin = (float)Math.Sin(r);
+            float[] c = { x1, y1, x1, y2, x2, y2, x2, y1 };
+            for (int i = 0; i < 8; i += 2)
+            {
+                offset[i] = c[i] * cos - c[i + 1] * sin + X;
+                offset[i + 1] = c[i] * sin + c[i + 1] * cos + y;
+            }
+        }
+
         /// <summary>The region's texture corners (u, v of the top-left and bottom-right); rotate: the region is stored turned 90 degrees.</summary>
         public void SetUVs(float u, float v, float u2, float v2, bool rotate)
         {

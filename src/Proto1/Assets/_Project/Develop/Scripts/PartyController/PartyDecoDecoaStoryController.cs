@@ -71,13 +71,13 @@ public class PartyDecoaStoryController : BaseView
 		newRegion.RendererObject = CreateRegion(texture);
 		newRegion.Width = texture.width;
 		newRegion.Height = texture.height;
-		newRegion.offset = region.offset;
 		newRegion.Path = region.Path;
 		newRegion.X = region.X;
 		newRegion.y = region.Y;
 		newRegion.Rotation = -35.5f;
 		newRegion.ScaleX = region.ScaleX;
 		newRegion.ScaleY = region.ScaleY;
+		newRegion.UpdateOffset();
 		newRegion.SetUVs(0, 1, 1, 0, false);
 		var mat = new Material(Shader.Find("Sprites/Default"));
 		mat.mainTexture = texture;
