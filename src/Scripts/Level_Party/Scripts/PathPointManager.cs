@@ -167,6 +167,8 @@ public class PathPointManager : MonoBehaviour
 			lr.SetPositions(positions);
 			yield return null;
 		}
+		positions[1] = endPos;
+		lr.SetPositions(positions);
 
 	}
 
