@@ -264,6 +264,7 @@ public class GuitarPaintPopup : BasePopUp {
 		m_ScreenTexture.Apply ();
 		RenderTexture.active = null;
 		q.Release ();
+		Destroy (q);
 		Destroy (screenShotCamera.gameObject);
 
 		QualitySettings.antiAliasing = cachedAntiAliasing;
