@@ -356,6 +356,7 @@ public class FloorPaintPopupController : BasePopUp
         m_ScreenTexture.Apply();
         RenderTexture.active = null;
         rtex.Release();
+        Destroy(rtex);
         Destroy(screenShotCamera.gameObject);
 
         QualitySettings.antiAliasing = aa;
