@@ -281,7 +281,10 @@ public class Guitar : MonoBehaviour {
         temp_texture.Apply();
         SaveToPng.SaveTextureToPNG(temp_texture, "Guitar_For_Show");
 
+        RenderTexture.active = null;
         temp_rt.Release();
+        Destroy(temp_rt);
+        Destroy(temp_texture);
         Destroy(m_ScreenShotCamera.gameObject);
         QualitySettings.antiAliasing = currentAntiAliasing;
 
