@@ -173,7 +173,7 @@ public class DecoaLightPopup : BasePopUp
             m_Progress.text = m_Count + "/" + m_BottomPosints.childCount;
             if (m_Count == m_BottomPosints.childCount)
             {
-                Destroy(m_Parts.gameObject);
+                m_Parts.gameObject.SetActive(false);
                 m_Unbroken.gameObject.SetActive(false);
                 m_TopFlash.gameObject.SetActive(true);
                 BlockLayer.Show("BlockLayer2");
@@ -207,9 +207,9 @@ public class DecoaLightPopup : BasePopUp
         GamePageManager.gamePageInstance.ResetSoundRandCount("default");
         if (m_Parts && m_Parts.parent.gameObject.activeSelf)
         {
-            foreach (var it in m_Parts.GetComponentsInChildren<Image>())
+            foreach (var it in m_Parts.parent.GetComponentsInChildren<Image>(true))
             {
-                if (it.sprite)
+                if (it.sprite && (it.transform.parent == m_Parts || it.transform.parent == m_TopParts || it.transform == m_Unbroken))
                 {
                     DestroyImmediate(it.sprite.texture);
                     DestroyImmediate(it.sprite);
