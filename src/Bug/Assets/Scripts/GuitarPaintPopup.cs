@@ -223,7 +223,7 @@ public class GuitarPaintPopup : BasePopUp {
 				Collider2D[] cols = Physics2D.OverlapPointAll(obj.transform.position , 1 << LayerMask.NameToLayer("UI"));
 				if(cols == null || cols.Length == 0){
 					float factor = Mathf.Sin(Time.frameCount) * 0.1f;
-					drager.transform.localScale += new Vector3(factor,factor,1);
+					drager.transform.localScale += new Vector3(factor,factor,0);
 				}else{
 					obj.transform.localScale = Vector3.one * 0.5f;
 				}
