@@ -216,7 +216,7 @@ public class FloorPaintPopupController : BasePopUp
                 if (result == null || result.Length == 0)
                 {
                     float tempf = Mathf.Sin(Time.frameCount) * 0.1f;
-                    drager.transform.localScale += new Vector3(tempf, tempf, 1);
+                    drager.transform.localScale += new Vector3(tempf, tempf, 0);
                 }
                 else
                 {

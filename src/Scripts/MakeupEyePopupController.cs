@@ -281,7 +281,7 @@ public class MakeupEyePopupController : BasePopUp
                 if (cols == null || cols.Length == 0)
                 {
                     float off = Mathf.Sin(Time.frameCount) * 0.1f;
-                    drager.transform.localScale += new Vector3(off, off, 1);
+                    drager.transform.localScale += new Vector3(off, off, 0);
                 }
                 else
                 {

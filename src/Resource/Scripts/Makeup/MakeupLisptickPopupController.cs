@@ -239,7 +239,7 @@ public class MakeupLisptickPopupController : BasePopUp {
                 Collider2D[] temps = Physics2D.OverlapPointAll (obj.transform.position, 1 << LayerMask.NameToLayer ("UI"));
                 if (temps == null || temps.Length == 0) {
                     float value = Mathf.Sin (Time.frameCount) * 0.1f;
-                    drager.transform.localScale += new Vector3 (value, value, 1f);
+                    drager.transform.localScale += new Vector3 (value, value, 0f);
                 } else {
                     obj.transform.localScale = Vector3.one * 0.5f;
                 }
