@@ -146,7 +146,10 @@ public class MakeupStoryViewController : BaseView {
                 MakeupPageManager.Instance.StartMakeup ();
             } else {
                 //  如果是从床下回来的 显示床底界面
-                BasePopUp.Show<UnderBedPopupController> ("UnderBedPopup");
+                UnderBedPopupController p = BasePopUp.Show<UnderBedPopupController> ("UnderBedPopup");
+                p.onCloseEvent.AddListener (() => {
+                    ShowSelectPopup();
+                });
             }
         });
     }
