@@ -38,7 +38,7 @@ public class SpriteFrameAnim : MonoBehaviour
         if (m_UseLoadFrame && !m_IsLoad)
             return;
 
-        if (CanPlay && m_IsLoad)
+        if (CanPlay)
         {
             PastTime += Time.deltaTime;
             if (PastTime > FrameTime)
@@ -88,6 +88,7 @@ public class SpriteFrameAnim : MonoBehaviour
                 else
                 {
                     Debug.LogError("SpriteFrameAnim load sprite error!");
+                    m_IsLoad = ++index >= m_FramesPath.Length;
                 }
             }), false);
         }
@@ -99,6 +100,7 @@ public class SpriteFrameAnim : MonoBehaviour
     {
         m_FramesPath = path;
         m_IsLoad = false;
+        CurrentFrameIndex = 0;
         StartCoroutine(LoadSprite());
         CanPlay = true;
     }

@@ -510,7 +510,8 @@ public class PartyDecoaViewController : BaseView {
 	public IEnumerator PlayCleanAnim(SpriteCollisionTriggerTool tool)
 	{
 		if(tool.hoverCollider2D == null){
-			yield return null;
+			m_IsInClean = false;
+			yield break;
 		}
 		Collider2D collider = tool.hoverCollider2D;
 		collider.enabled = false;
@@ -521,7 +522,7 @@ public class PartyDecoaViewController : BaseView {
 		
 		yield return new WaitForSeconds(0.2f);
 
-		collider.transform.DOLocalMoveX(collider.transform.position.x + 15,2f);
+		collider.transform.DOLocalMoveX(collider.transform.localPosition.x + 15,2f);
 		collider.transform.DOLocalRotate(new Vector3(0,0,5),0.2f);
 		tool.transform.GetComponentInChildren<ParticleSystem>().Stop();
 		yield return new WaitForSeconds(0.2f);
