@@ -30,6 +30,11 @@ public class SpriteFrameAnim : MonoBehaviour
             m_IsLoad = false;
             StartCoroutine(LoadSprite());
         }
+        else
+        {
+            //图片在Inspector里给好了，不用加载
+            m_IsLoad = true;
+        }
     }
 
     void Update()
@@ -38,7 +43,7 @@ public class SpriteFrameAnim : MonoBehaviour
         if (m_UseLoadFrame && !m_IsLoad)
             return;
 
-        if (CanPlay)
+        if (CanPlay && m_IsLoad)
         {
             PastTime += Time.deltaTime;
             if (PastTime > FrameTime)

@@ -205,7 +205,7 @@ public class DecoaLightPopup : BasePopUp
     {
         base.OnDestroy();
         GamePageManager.gamePageInstance.ResetSoundRandCount("default");
-        if (m_Parts && m_Parts.parent.gameObject.activeSelf)
+        if (m_Parts)
         {
             foreach (var it in m_Parts.parent.GetComponentsInChildren<Image>(true))
             {
