@@ -110,7 +110,7 @@ public class BasePopUp : MonoBehaviour
                 case BasePageManager.AssetType.Texture2D:
                     if (!loadedTexture2D.ContainsKey(asset.path))
                     {
-                        ResourceRequest rr = Resources.LoadAsync<Texture2D>(asset.path) as ResourceRequest;
+                        ResourceRequest rr = Resources.LoadAsync<Texture2D>(asset.path);
                         yield return rr;
                         if (rr.isDone)
                         {
@@ -122,7 +122,7 @@ public class BasePopUp : MonoBehaviour
                 case BasePageManager.AssetType.Sprite:
                     if (!loadedSprite.ContainsKey(asset.path))
                     {
-                        ResourceRequest rr = Resources.LoadAsync<Sprite>(asset.path) as ResourceRequest;
+                        ResourceRequest rr = Resources.LoadAsync<Sprite>(asset.path);
                         yield return rr;
                         if (rr.isDone)
                         {
