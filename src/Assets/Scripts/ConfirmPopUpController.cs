@@ -83,11 +83,11 @@ public class ConfirmPopUpController : MonoBehaviour
         RectTransform prefab = Resources.Load<RectTransform>("ConfirmPopUp");
         if (prefab)
         {
-            RectTransform canvas = Instantiate<RectTransform>(prefab);
-            canvas.SetParent(GameObject.Find("/Canvas").transform);
-            canvas.localScale = Vector3.one;
-            canvas.localPosition = Vector3.zero;
-            return canvas.GetComponent<ConfirmPopUpController>();
+            RectTransform popup = Instantiate<RectTransform>(prefab);
+            popup.SetParent(GameObject.Find("/Canvas").transform);
+            popup.localScale = Vector3.one;
+            popup.localPosition = Vector3.zero;
+            return popup.GetComponent<ConfirmPopUpController>();
         }
         return null;
     }

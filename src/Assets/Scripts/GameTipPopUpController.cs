@@ -62,11 +62,11 @@ public class GameTipPopUpController : MonoBehaviour
         RectTransform prefab = Resources.Load<RectTransform>("GameTipAlertPop");
         if (prefab)
         {
-            RectTransform canvas = Instantiate<RectTransform>(prefab);
-            canvas.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
-            canvas.localScale = Vector3.one;
-            canvas.localPosition = Vector3.zero;
-            return canvas.GetComponent<GameTipPopUpController>();
+            RectTransform popup = Instantiate<RectTransform>(prefab);
+            popup.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+            popup.localScale = Vector3.one;
+            popup.localPosition = Vector3.zero;
+            return popup.GetComponent<GameTipPopUpController>();
         }
         return null;
     }
