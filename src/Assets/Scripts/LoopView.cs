@@ -182,13 +182,13 @@ public class LoopView : MonoBehaviour,IBeginDragHandler, IDragHandler, IEndDragH
         DragStart = eventData.position;
     }
 
-    public void EnableItem(bool fag)
+    public void EnableItem(bool enable)
     {
         for (int i = 0; i < Content.childCount; i++)
         {
             var item = Content.GetChild(i).GetComponentInChildren<ToolIconButton>();
 
-            item.enabled = fag;
+            item.enabled = enable;
         }
     }
 
