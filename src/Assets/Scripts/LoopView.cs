@@ -238,12 +238,12 @@ public class LoopView : MonoBehaviour,IBeginDragHandler, IDragHandler, IEndDragH
     {
         if (IsNeedFix)
         {
-            float fixDis2 = Time.deltaTime * FixMoveSpeed * fixDis;
+            float disX = Time.deltaTime * FixMoveSpeed * fixDis;
             for (int i = 0; i < Content.childCount; i++)
             {
                 Transform item = Content.transform.GetChild(i);
                 Vector3 targetPos = item.localPosition;
-                targetPos.x += fixDis2;   //设置偏移
+                targetPos.x += disX;   //设置偏移
                 item.localPosition = targetPos;
             }
             CheckPos();
