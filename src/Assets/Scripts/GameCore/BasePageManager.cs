@@ -178,18 +178,18 @@ public class BasePageManager : MonoBehaviour
         }
         else
         {
-            bool loaded = true;
+            bool needLoad = true;
             if (asset.cache)
             {
                 switch (asset.type)
                 {
                     case AssetType.Texture2D:
                         if (cachedTexture2D.ContainsKey(asset.path))
-                            loaded = false;
+                            needLoad = false;
                         break;
                     case AssetType.Sprite:
                         if (cachedSprite.ContainsKey(asset.path))
-                            loaded = false;
+                            needLoad = false;
                         break;
                     default:
                         break;
@@ -201,18 +201,18 @@ public class BasePageManager : MonoBehaviour
                 {
                     case AssetType.Texture2D:
                         if (loadedTexture2D.ContainsKey(asset.path))
-                            loaded = false;
+                            needLoad = false;
                         break;
                     case AssetType.Sprite:
                         if (loadedSprite.ContainsKey(asset.path))
-                            loaded = false;
+                            needLoad = false;
                         break;
                     default:
                         break;
                 }
             }
             //预加载的资源不需要第二次加载
-            if (loaded)
+            if (needLoad)
             {
                 ResManager.Instance.LoadTexture2DFromStreamingAsset(asset.path, (t) =>
                 {

@@ -89,22 +89,22 @@ public class BaseView : MonoBehaviour
         }
         else
         {
-            bool loaded = true;
+            bool needLoad = true;
             switch (asset.type)
             {
                 case BasePageManager.AssetType.Texture2D:
                     if (loadedTexture2D.ContainsKey(asset.path))
-                        loaded = false;
+                        needLoad = false;
                     break;
                 case BasePageManager.AssetType.Sprite:
                     if (loadedSprite.ContainsKey(asset.path))
-                        loaded = false;
+                        needLoad = false;
                     break;
                 default:
                     break;
             }
             //预加载的资源不需要第二次加载
-            if (loaded)
+            if (needLoad)
             {
                 ResManager.Instance.LoadTexture2DFromStreamingAsset(asset.path, (t) =>
                 {
