@@ -59,15 +59,15 @@ public class MapPageViewController : MonoBehaviour {
     public void Init()
     {
         m_CachedActor1AnimationTex = m_Actor1AnimationMat.mainTexture;
-        m_Actor1AnimationMat.mainTexture = (Texture)BasePageManager.loadedTexture2D["MapPage/Actor1Animation.png"];
+        m_Actor1AnimationMat.mainTexture = BasePageManager.loadedTexture2D["MapPage/Actor1Animation.png"];
         m_CachedActor2AnimationTex = m_Actor2AnimationMat.mainTexture;
-        m_Actor2AnimationMat.mainTexture = (Texture)BasePageManager.loadedTexture2D["MapPage/Actor2Animation.png"];
+        m_Actor2AnimationMat.mainTexture = BasePageManager.loadedTexture2D["MapPage/Actor2Animation.png"];
         m_CachedActor3AnimationTex = m_Actor3AnimationMat.mainTexture;
-        m_Actor3AnimationMat.mainTexture = (Texture)BasePageManager.loadedTexture2D["MapPage/Actor3Animation.png"];
+        m_Actor3AnimationMat.mainTexture = BasePageManager.loadedTexture2D["MapPage/Actor3Animation.png"];
         m_CachedActor4AnimationTex = m_Actor4AnimationMat.mainTexture;
-        m_Actor4AnimationMat.mainTexture = (Texture)BasePageManager.loadedTexture2D["MapPage/Actor4Animation.png"];
+        m_Actor4AnimationMat.mainTexture = BasePageManager.loadedTexture2D["MapPage/Actor4Animation.png"];
         m_CachedPoolAnimationTex = m_PoolAnimationMat.mainTexture;
-        m_PoolAnimationMat.mainTexture = (Texture)BasePageManager.loadedTexture2D["MapPage/Pool.png"];
+        m_PoolAnimationMat.mainTexture = BasePageManager.loadedTexture2D["MapPage/Pool.png"];
         
         bg.sprite = BasePageManager.loadedSprite["MapPage/bg.jpg"];
         roadLvs.GetChild(UnlockManager.currentLv - 1).GetComponent<SpriteRenderer>().sprite = mapStatusCurrent;

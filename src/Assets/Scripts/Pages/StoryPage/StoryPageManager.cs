@@ -55,9 +55,9 @@ public class StoryPageManager : GamePageManager {
     {
         base.PreLoadComplete();
 
-        m_Page1AnimationMat.mainTexture = (Texture)BasePageManager.loadedTexture2D["StoryPage/Page1.png"];
-        m_Page2AnimationMat.mainTexture = (Texture)BasePageManager.loadedTexture2D["StoryPage/Page2.png"];
-        m_Page3AnimationMat.mainTexture = (Texture)BasePageManager.loadedTexture2D["StoryPage/Page3.png"];
+        m_Page1AnimationMat.mainTexture = BasePageManager.loadedTexture2D["StoryPage/Page1.png"];
+        m_Page2AnimationMat.mainTexture = BasePageManager.loadedTexture2D["StoryPage/Page2.png"];
+        m_Page3AnimationMat.mainTexture = BasePageManager.loadedTexture2D["StoryPage/Page3.png"];
         m_Bg.sprite = BasePageManager.loadedSprite["StoryPage/Bg1.jpg"];
     }
 
