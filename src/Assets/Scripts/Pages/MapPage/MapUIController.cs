@@ -28,12 +28,12 @@ public class MapUIController : MonoBehaviour {
         btnSound.GetComponent<Toggle>().onValueChanged.AddListener(OnAudioChange);
     }
 
-    void OnAudioChange(bool flag)
+    void OnAudioChange(bool isMuted)
     {
         AudioManager.Instance.PlaySoundEffect("UI/button_common", 1f, 0f);
-        btnSound.GetComponent<Toggle>().isOn = flag;
-        PlayerPrefs.SetInt("audio", flag ? 0 : 1);
-        AudioListener.volume = flag ? 0 : 1;
+        btnSound.GetComponent<Toggle>().isOn = isMuted;
+        PlayerPrefs.SetInt("audio", isMuted ? 0 : 1);
+        AudioListener.volume = isMuted ? 0 : 1;
         PlayerPrefs.Save();
     }
 }
