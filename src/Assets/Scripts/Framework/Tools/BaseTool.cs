@@ -203,14 +203,14 @@ public class BaseTool : MonoBehaviour, IDragHandler,IPointerClickHandler,IEndDra
     }
     private void ShowVideoAlert()
     {       
-        IapPopUp iapPopUp = BasePopUp.Show<IapPopUp>("MiniIapPopup") as IapPopUp;
+        IapPopUp iapPopUp = BasePopUp.Show<IapPopUp>("MiniIapPopup");
         iapPopUp.shopType = iapShopType;
         iapPopUp.SetVideoUnlockCallback(id, OnUnlock);
     }
 
     private void ShowIapPopUp()
     {
-        Transform t = Instantiate(Resources.Load<Transform>("IapPopUp")) as Transform;
+        Transform t = Instantiate(Resources.Load<Transform>("IapPopUp"));
         t.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
         t.localScale = Vector3.one;
         t.localPosition = Vector3.zero;
@@ -222,7 +222,7 @@ public class BaseTool : MonoBehaviour, IDragHandler,IPointerClickHandler,IEndDra
 
         AudioManager.Instance.PlaySoundEffect("UI/KeyUnlock");
 
-        Transform particle = (Instantiate(Resources.Load<Transform>("IconParticle")) as Transform);
+        Transform particle = Instantiate(Resources.Load<Transform>("IconParticle"));
         particle.transform.SetParent(transform);
         particle.transform.localScale = Vector3.one;
         particle.transform.localPosition = Vector3.zero;
