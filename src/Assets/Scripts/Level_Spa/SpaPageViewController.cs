@@ -95,7 +95,7 @@ public class SpaPageViewController : BaseView
 
 	private void OnDisable()
 	{
-		if ((bool)m_CachedGirlTexture && (bool)m_GirlMat)
+		if (m_CachedGirlTexture && m_GirlMat)
 		{
 			m_GirlMat.mainTexture = m_CachedGirlTexture;
 		}
@@ -502,14 +502,14 @@ public class SpaPageViewController : BaseView
 		tool.drager.OnTweenOverAction -= OnTool5Back;
 		tool.drager.OnTweenOverAction += OnTool5Back;
 		m_Tool5Com = true;
-		if ((bool)m_FaceDiry)
+		if (m_FaceDiry)
 		{
 			m_FaceDiry.Find("Dirty1").GetComponent<SpriteRenderer>().DOFade(0f, 0.5f);
 			m_FaceDiry.Find("Dirty2").GetComponent<SpriteRenderer>().DOFade(0f, 0.5f);
 			m_FaceDiry.Find("Dirty3").GetComponent<SpriteRenderer>().DOFade(0f, 0.5f);
 			m_FaceDiry.Find("Dirty4").GetComponent<SpriteRenderer>().DOFade(0f, 0.5f);
 		}
-		if ((bool)m_Freckle)
+		if (m_Freckle)
 		{
 			m_Freckle.GetComponent<SpriteRenderer>().DOFade(1f, 0.5f);
 		}
@@ -675,7 +675,7 @@ public class SpaPageViewController : BaseView
 
 	public void ShowCollectBagTips()
 	{
-		if ((bool)m_HandTips)
+		if (m_HandTips)
 		{
 			m_HandTips.gameObject.SetActive(value: true);
 			m_HandTips.DOLocalMove(new Vector3(2.31f, -1.11f, 0f), 1.5f).SetLoops(-1, LoopType.Restart);
@@ -684,7 +684,7 @@ public class SpaPageViewController : BaseView
 
 	public void HideTips()
 	{
-		if ((bool)m_HandTips)
+		if (m_HandTips)
 		{
 			m_HandTips.DOKill();
 			m_HandTips.gameObject.SetActive(value: false);
