@@ -114,17 +114,17 @@ public class SpaPageViewController : BaseView
 
 	public void OnHoverTear(CollisionTriggerTool tool)
 	{
-		SpriteRenderer component = tool.currentCollider.GetComponent<SpriteRenderer>();
-		Color color = component.color;
+		SpriteRenderer spriteRenderer = tool.currentCollider.GetComponent<SpriteRenderer>();
+		Color color = spriteRenderer.color;
 		color.a -= 0.01f;
-		component.color = color;
+		spriteRenderer.color = color;
 		if (color.a < 0.1f)
 		{
 			SpaPageManager.Instance.togetherParticle.transform.position = tool.currentCollider.transform.position;
 			SpaPageManager.Instance.togetherParticle.Play();
 			AudioManager.Instance.PlaySoundEffect("UI/shiny");
 			m_TearCount++;
-			UnityEngine.Object.Destroy(component.gameObject);
+			UnityEngine.Object.Destroy(spriteRenderer.gameObject);
 			if (m_TearCount == 2)
 			{
 				tool.drager.OnTweenOverAction -= Tool2Back;
@@ -135,17 +135,17 @@ public class SpaPageViewController : BaseView
 
 	public void OnHoverWater(CollisionTriggerTool tool)
 	{
-		SpriteRenderer component = tool.currentCollider.GetComponent<SpriteRenderer>();
-		Color color = component.color;
+		SpriteRenderer spriteRenderer = tool.currentCollider.GetComponent<SpriteRenderer>();
+		Color color = spriteRenderer.color;
 		color.a -= 0.01f;
-		component.color = color;
+		spriteRenderer.color = color;
 		if (color.a < 0.1f)
 		{
 			SpaPageManager.Instance.togetherParticle.transform.position = tool.currentCollider.transform.position;
 			SpaPageManager.Instance.togetherParticle.Play();
 			AudioManager.Instance.PlaySoundEffect("UI/shiny");
 			m_WaterCount++;
-			UnityEngine.Object.Destroy(component.gameObject);
+			UnityEngine.Object.Destroy(spriteRenderer.gameObject);
 			if (m_WaterCount == 2)
 			{
 				tool.drager.OnTweenOverAction -= Tool3Back;
@@ -521,10 +521,10 @@ public class SpaPageViewController : BaseView
 	private void OnTool5Back(UGUIDrag drager)
 	{
 		drager.OnTweenOverAction -= OnTool5Back;
-		GameObject gameObject = drager.transform.parent.Find("Tool6").gameObject;
-		gameObject.SetActive(value: true);
+		GameObject tool6 = drager.transform.parent.Find("Tool6").gameObject;
+		tool6.SetActive(value: true);
 		drager.gameObject.SetActive(value: false);
-		SpaPageManager.Instance.uiController.ShowHandTip(gameObject.transform.position, new Vector3(0.68f, 0.89f, 0f), 2f);
+		SpaPageManager.Instance.uiController.ShowHandTip(tool6.transform.position, new Vector3(0.68f, 0.89f, 0f), 2f);
 	}
 
 	public void CheckTool6Complete()
