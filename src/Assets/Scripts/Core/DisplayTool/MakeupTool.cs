@@ -174,12 +174,12 @@ public class MakeupTool : BaseTool
     {
         base.OnDragTool(drag, eventData);
         Transform spwanNode = (m_drag.triggerPos != null ? m_drag.triggerPos : m_drag.dragTarget);
-        var localPos = Camera.main.WorldToScreenPoint(spwanNode.position);
-        painterCanvas.Drawing(localPos, null);
-        m_tempPainterCanvas.Drawing(localPos, null);
+        var screenPos = Camera.main.WorldToScreenPoint(spwanNode.position);
+        painterCanvas.Drawing(screenPos, null);
+        m_tempPainterCanvas.Drawing(screenPos, null);
         if (m_tempPainterCanvas2) {
-            painterCanvas2.Drawing(localPos, null);
-            m_tempPainterCanvas2.Drawing(localPos, null);
+            painterCanvas2.Drawing(screenPos, null);
+            m_tempPainterCanvas2.Drawing(screenPos, null);
         }
     }
 
