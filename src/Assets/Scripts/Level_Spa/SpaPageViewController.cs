@@ -95,7 +95,7 @@ public class SpaPageViewController : BaseView
 
 	private void OnDisable()
 	{
-		if ((bool)m_CachedGirlTexture && (bool)m_GirlMat)
+		if (m_CachedGirlTexture && m_GirlMat)
 		{
 			m_GirlMat.mainTexture = m_CachedGirlTexture;
 		}
@@ -114,17 +114,17 @@ public class SpaPageViewController : BaseView
 
 	public void OnHoverTear(CollisionTriggerTool tool)
 	{
-		SpriteRenderer component = tool.currentCollider.GetComponent<SpriteRenderer>();
-		Color color = component.color;
+		SpriteRenderer spriteRenderer = tool.currentCollider.GetComponent<SpriteRenderer>();
+		Color color = spriteRenderer.color;
 		color.a -= 0.01f;
-		component.color = color;
+		spriteRenderer.color = color;
 		if (color.a < 0.1f)
 		{
 			SpaPageManager.Instance.togetherParticle.transform.position = tool.currentCollider.transform.position;
 			SpaPageManager.Instance.togetherParticle.Play();
 			AudioManager.Instance.PlaySoundEffect("UI/shiny");
 			m_TearCount++;
-			UnityEngine.Object.Destroy(component.gameObject);
+			UnityEngine.Object.Destroy(spriteRenderer.gameObject);
 			if (m_TearCount == 2)
 			{
 				tool.drager.OnTweenOverAction -= Tool2Back;
@@ -135,17 +135,17 @@ public class SpaPageViewController : BaseView
 
 	public void OnHoverWater(CollisionTriggerTool tool)
 	{
-		SpriteRenderer component = tool.currentCollider.GetComponent<SpriteRenderer>();
-		Color color = component.color;
+		SpriteRenderer spriteRenderer = tool.currentCollider.GetComponent<SpriteRenderer>();
+		Color color = spriteRenderer.color;
 		color.a -= 0.01f;
-		component.color = color;
+		spriteRenderer.color = color;
 		if (color.a < 0.1f)
 		{
 			SpaPageManager.Instance.togetherParticle.transform.position = tool.currentCollider.transform.position;
 			SpaPageManager.Instance.togetherParticle.Play();
 			AudioManager.Instance.PlaySoundEffect("UI/shiny");
 			m_WaterCount++;
-			UnityEngine.Object.Destroy(component.gameObject);
+			UnityEngine.Object.Destroy(spriteRenderer.gameObject);
 			if (m_WaterCount == 2)
 			{
 				tool.drager.OnTweenOverAction -= Tool3Back;
@@ -502,14 +502,14 @@ public class SpaPageViewController : BaseView
 		tool.drager.OnTweenOverAction -= OnTool5Back;
 		tool.drager.OnTweenOverAction += OnTool5Back;
 		m_Tool5Com = true;
-		if ((bool)m_FaceDiry)
+		if (m_FaceDiry)
 		{
 			m_FaceDiry.Find("Dirty1").GetComponent<SpriteRenderer>().DOFade(0f, 0.5f);
 			m_FaceDiry.Find("Dirty2").GetComponent<SpriteRenderer>().DOFade(0f, 0.5f);
 			m_FaceDiry.Find("Dirty3").GetComponent<SpriteRenderer>().DOFade(0f, 0.5f);
 			m_FaceDiry.Find("Dirty4").GetComponent<SpriteRenderer>().DOFade(0f, 0.5f);
 		}
-		if ((bool)m_Freckle)
+		if (m_Freckle)
 		{
 			m_Freckle.GetComponent<SpriteRenderer>().DOFade(1f, 0.5f);
 		}
@@ -521,10 +521,10 @@ public class SpaPageViewController : BaseView
 	private void OnTool5Back(UGUIDrag drager)
 	{
 		drager.OnTweenOverAction -= OnTool5Back;
-		GameObject gameObject = drager.transform.parent.Find("Tool6").gameObject;
-		gameObject.SetActive(value: true);
+		GameObject tool6 = drager.transform.parent.Find("Tool6").gameObject;
+		tool6.SetActive(value: true);
 		drager.gameObject.SetActive(value: false);
-		SpaPageManager.Instance.uiController.ShowHandTip(gameObject.transform.position, new Vector3(0.68f, 0.89f, 0f), 2f);
+		SpaPageManager.Instance.uiController.ShowHandTip(tool6.transform.position, new Vector3(0.68f, 0.89f, 0f), 2f);
 	}
 
 	public void CheckTool6Complete()
@@ -675,7 +675,7 @@ public class SpaPageViewController : BaseView
 
 	public void ShowCollectBagTips()
 	{
-		if ((bool)m_HandTips)
+		if (m_HandTips)
 		{
 			m_HandTips.gameObject.SetActive(value: true);
 			m_HandTips.DOLocalMove(new Vector3(2.31f, -1.11f, 0f), 1.5f).SetLoops(-1, LoopType.Restart);
@@ -684,7 +684,7 @@ public class SpaPageViewController : BaseView
 
 	public void HideTips()
 	{
-		if ((bool)m_HandTips)
+		if (m_HandTips)
 		{
 			m_HandTips.DOKill();
 			m_HandTips.gameObject.SetActive(value: false);
