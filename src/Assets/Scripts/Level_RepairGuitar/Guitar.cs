@@ -218,24 +218,24 @@ public class Guitar : MonoBehaviour {
     public void LoadGuitar()
     {
         //加载涂鸦
-        byte[] b = FileUtil.LoadFile("guitar_custom_paint");
-        if (b != null)
+        byte[] bytes = FileUtil.LoadFile("guitar_custom_paint");
+        if (bytes != null)
         {
 
             Texture2D t = new Texture2D(1, 1);
-            t.LoadImage(b);
+            t.LoadImage(bytes);
             Sprite sp = Sprite.Create(t, new Rect(0, 0, t.width, t.height), Vector2.one * 0.5f, 100);
 
             //适配问题  缩放图片大小
             float relScale = 1136f / Screen.height;
-            float relScale1 = 1136f / Screen.height;
+            float relScaleY = 1136f / Screen.height;
             float oldRatio = 1.4791666f;//原始比例
             float currentRatio = (float)Screen.height / Screen.width;//当前比例
             if (currentRatio < oldRatio) {//等比例缩放
                 relScale = 768f / Screen.width;
-                relScale1 = 768f / Screen.width;
+                relScaleY = 768f / Screen.width;
             }
-            m_CustomPaint.transform.localScale = new Vector3(relScale, relScale1, 1);
+            m_CustomPaint.transform.localScale = new Vector3(relScale, relScaleY, 1);
 
             m_CustomPaint.sprite = sp;
         }
@@ -258,16 +258,16 @@ public class Guitar : MonoBehaviour {
 
         Vector3 topCorner = m_Rect.GetChild(0).position;
         Vector3 bottomCorner = m_Rect.GetChild(1).position;
-        Rect m_ShotRect = new Rect();
+        Rect shotRect = new Rect();
         topCorner = Camera.main.WorldToScreenPoint(topCorner);
         bottomCorner = Camera.main.WorldToScreenPoint(bottomCorner);
 
 
         //计算左上角与右下角的 计算出矩形的rect
-        m_ShotRect.x = topCorner.x;
-        m_ShotRect.y = bottomCorner.y;
-        m_ShotRect.width = bottomCorner.x - topCorner.x;
-        m_ShotRect.height = topCorner.y - bottomCorner.y;
+        shotRect.x = topCorner.x;
+        shotRect.y = bottomCorner.y;
+        shotRect.width = bottomCorner.x - topCorner.x;
+        shotRect.height = topCorner.y - bottomCorner.y;
 
 
         m_ScreenShotCamera.gameObject.SetActive(true);
@@ -276,8 +276,8 @@ public class Guitar : MonoBehaviour {
 
         RenderTexture.active = temp_rt;
 
-        Texture2D temp_texture = new Texture2D((int)m_ShotRect.width, (int)m_ShotRect.height, TextureFormat.ARGB32, false);
-        temp_texture.ReadPixels(m_ShotRect, 0, 0, false);
+        Texture2D temp_texture = new Texture2D((int)shotRect.width, (int)shotRect.height, TextureFormat.ARGB32, false);
+        temp_texture.ReadPixels(shotRect, 0, 0, false);
         temp_texture.Apply();
         SaveToPng.SaveTextureToPNG(temp_texture, "Guitar_For_Show");
 
