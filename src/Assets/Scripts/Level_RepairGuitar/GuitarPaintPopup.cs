@@ -238,33 +238,33 @@ public class GuitarPaintPopup : BasePopUp {
 	{
 		int cachedAntiAliasing = QualitySettings.antiAliasing;
 		QualitySettings.antiAliasing = 0;
-		var q = new RenderTexture(Screen.width , Screen.height , 0);
-		Graphics.SetRenderTarget (q);
+		var renderTexture = new RenderTexture(Screen.width , Screen.height , 0);
+		Graphics.SetRenderTarget (renderTexture);
 		GL.Clear (true, true, new Color (1, 1, 1, 0));
 		RenderTexture.active = null;
 		Vector3 corner0 = rect.GetChild (0).position;
 		Vector3 corner1 = rect.GetChild (1).position;
-		var r = new Rect ();
+		var shotRect = new Rect ();
 
 		corner0 = Camera.main.WorldToScreenPoint (corner0);
 		corner1 = Camera.main.WorldToScreenPoint (corner1);
 
-		r.x = corner0.x;
-		r.y = corner1.y;
-		r.width = corner1.x - corner0.x;
-		r.height = corner0.y - corner1.y;
+		shotRect.x = corner0.x;
+		shotRect.y = corner1.y;
+		shotRect.width = corner1.x - corner0.x;
+		shotRect.height = corner0.y - corner1.y;
 
 		screenShotCamera.gameObject.SetActive (true);
-		screenShotCamera.targetTexture = q;
+		screenShotCamera.targetTexture = renderTexture;
 		screenShotCamera.Render ();
-		RenderTexture.active = q;
+		RenderTexture.active = renderTexture;
 
-		m_ScreenTexture = new Texture2D ((int)r.width, (int)r.height, TextureFormat.ARGB32, false);
-		m_ScreenTexture.ReadPixels (r, 0, 0, false);
+		m_ScreenTexture = new Texture2D ((int)shotRect.width, (int)shotRect.height, TextureFormat.ARGB32, false);
+		m_ScreenTexture.ReadPixels (shotRect, 0, 0, false);
 		m_ScreenTexture.Apply ();
 		RenderTexture.active = null;
-		q.Release ();
-		Destroy (q);
+		renderTexture.Release ();
+		Destroy (renderTexture);
 		Destroy (screenShotCamera.gameObject);
 
 		QualitySettings.antiAliasing = cachedAntiAliasing;
