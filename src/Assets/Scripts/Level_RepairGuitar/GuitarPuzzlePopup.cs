@@ -54,12 +54,12 @@ public class GuitarPuzzlePopup : BasePopUp
 	}
 
 	public void Init () {
-		Transform m_SelectedStyleRoot = container.Find ("GameRoot");
-		this.m_SelectedStyleRoot = m_SelectedStyleRoot;
-		m_Parts = m_SelectedStyleRoot.Find ("Parts");
-		m_BottomPosints = m_SelectedStyleRoot.Find ("BottomPart");
-		m_TopParts = m_SelectedStyleRoot.Find ("TopPartPoints");
-		m_Unbroken = m_SelectedStyleRoot.Find ("Top");
+		Transform root = container.Find ("GameRoot");
+		this.m_SelectedStyleRoot = root;
+		m_Parts = root.Find ("Parts");
+		m_BottomPosints = root.Find ("BottomPart");
+		m_TopParts = root.Find ("TopPartPoints");
+		m_Unbroken = root.Find ("Top");
 		int partCount = 5;
 		m_LoadCount = partCount * 2 + 1;
 		string filePath = "Level_RepairGuitar/GuitarPuzzle/";
