@@ -67,18 +67,18 @@ public class RepairGuitarViewController : BaseView
     /// </summary>
     public void OnHoverTear(CollisionTriggerTool tool)
     {
-        SpriteRenderer g = tool.currentCollider.GetComponent<SpriteRenderer>();
+        SpriteRenderer sr = tool.currentCollider.GetComponent<SpriteRenderer>();
 
-        Color color = g.color;
+        Color color = sr.color;
         color.a -= 0.01f;
-        g.color = color;
+        sr.color = color;
         if(color.a <0.1f)
         {
             RepairGuitarPageManager.Instance.togetherParticle.transform.position =tool.currentCollider.transform.position;
             RepairGuitarPageManager.Instance.togetherParticle.Play();
            AudioManager.Instance.PlaySoundEffect("UI/shiny");
             m_TearCount++;
-            Destroy(g.gameObject);
+            Destroy(sr.gameObject);
 
             if(m_TearCount ==2)
             {
@@ -90,18 +90,18 @@ public class RepairGuitarViewController : BaseView
 
     public void OnHoverWater(CollisionTriggerTool tool)
     {
-        SpriteRenderer g = tool.currentCollider.GetComponent<SpriteRenderer>();
+        SpriteRenderer sr = tool.currentCollider.GetComponent<SpriteRenderer>();
 
-        Color color = g.color;
+        Color color = sr.color;
         color.a -= 0.01f;
-        g.color = color;
+        sr.color = color;
         if(color.a <0.1f)
         {
             RepairGuitarPageManager.Instance.togetherParticle.transform.position = (tool.currentCollider.transform.position);
             RepairGuitarPageManager.Instance.togetherParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
             m_WaterCount++;
-            Destroy( g.gameObject);
+            Destroy( sr.gameObject);
 
             if(m_WaterCount ==2)
             {
@@ -800,18 +800,18 @@ AudioManager.Instance.PlaySoundEffect("Common/colorspray_use");
                 DestroyImmediate( m_CustomPaintSR.sprite);
            }
 
-        float s = 1136.0f / UnityEngine.Screen.height;
+        float scaleX = 1136.0f / UnityEngine.Screen.height;
         float scaleY = 1136.0f / UnityEngine.Screen.height;
         float PadScaleMag = 1136.0f / 768.0f;
         float mag = (float)UnityEngine.Screen.height / (float)UnityEngine.Screen.width;
         if(mag < PadScaleMag)
         {
-            s = 768.0f / UnityEngine.Screen.width;
+            scaleX = 768.0f / UnityEngine.Screen.width;
             scaleY = 768.0f / UnityEngine.Screen.width;
         }
 
          m_CustomPaintSR.sprite = Sprite.Create(tex,new Rect(0,0,tex.width, tex.height),Vector2.one*0.5f);
-        m_CustomPaintSR.transform.localScale = new Vector3(s,scaleY,1);
+        m_CustomPaintSR.transform.localScale = new Vector3(scaleX,scaleY,1);
         }
 
         if(!RepairGuitarPageManager.Instance.STEP_3)
