@@ -77,7 +77,7 @@ public class SpriteFrameAnim : MonoBehaviour
 
         for (int i = 0; i < m_FramesPath.Length; i++)
         {
-            ResManager.Instance.LoadTexture2DFromStreamingAsset(m_FramesPath[i], new System.Action<Texture2D>((t) =>
+            ResManager.Instance.LoadTexture2DFromStreamingAsset(m_FramesPath[i], (t) =>
             {
                 if (t)
                 {
@@ -95,7 +95,7 @@ public class SpriteFrameAnim : MonoBehaviour
                     Debug.LogError("SpriteFrameAnim load sprite error!");
                     m_IsLoad = ++index >= m_FramesPath.Length;
                 }
-            }), false);
+            }, false);
         }
 
         yield return new WaitForEndOfFrame();
