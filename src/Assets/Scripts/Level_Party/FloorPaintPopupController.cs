@@ -335,17 +335,17 @@ public class FloorPaintPopupController : BasePopUp
         Graphics.SetRenderTarget(rtex); 
         GL.Clear(true, true, new Color(1, 1, 1, 0));
         RenderTexture.active = null;
-        Vector3 leftbottom = rect.GetChild(0).position;
-        Vector3 righttop = rect.GetChild(1).position;
+        Vector3 topLeft = rect.GetChild(0).position;
+        Vector3 bottomRight = rect.GetChild(1).position;
         Rect rex;        
         rex = new Rect();
-        leftbottom = Camera.main.WorldToScreenPoint(leftbottom);
-        righttop = Camera.main.WorldToScreenPoint(righttop);
-        rex.x = leftbottom.x;
-        rex.y = righttop.y;
+        topLeft = Camera.main.WorldToScreenPoint(topLeft);
+        bottomRight = Camera.main.WorldToScreenPoint(bottomRight);
+        rex.x = topLeft.x;
+        rex.y = bottomRight.y;
 
-        rex.width = righttop.x - leftbottom.x;
-        rex.height = leftbottom.y - righttop.y;
+        rex.width = bottomRight.x - topLeft.x;
+        rex.height = topLeft.y - bottomRight.y;
 
         screenShotCamera.gameObject.SetActive(true);
         screenShotCamera.targetTexture = rtex;
