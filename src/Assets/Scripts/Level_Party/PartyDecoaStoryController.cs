@@ -32,9 +32,9 @@ public class PartyDecoaStoryController : BaseView
 	{
 		base.PreLoadComplete();
 		m_CachedEndAnimTex1 = m_EndAnimMat1.mainTexture;
-		m_EndAnimMat1.mainTexture = (Texture)loadedTexture2D["Level_Party/endanim1.png"];
+		m_EndAnimMat1.mainTexture = loadedTexture2D["Level_Party/endanim1.png"];
 		m_CachedEndAnimTex2 = m_EndAnimMat2.mainTexture;
-		m_EndAnimMat2.mainTexture = (Texture)loadedTexture2D["Level_Party/endanim2.png"];
+		m_EndAnimMat2.mainTexture = loadedTexture2D["Level_Party/endanim2.png"];
 	}
 
 	public void ChangeDrum(int index)
