@@ -53,8 +53,7 @@ public class StarGamePopup : BasePopUp
         //初始化锁住界面  
 		BlockLayer.Show("BlockLayer2");
 
-        Transform t = container.Find("GameRoot");
-        m_SelectedStyleRoot = t;
+        m_SelectedStyleRoot = container.Find("GameRoot");
 		StartCoroutine(InitGame());
         
         BlockLayer.Remove();
