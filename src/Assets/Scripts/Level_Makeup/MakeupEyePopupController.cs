@@ -216,10 +216,10 @@ public class MakeupEyePopupController : BasePopUp
     #region 眼睫毛
     public void ChangeEyelash(GameObject go)
     {
-        var temp = go.name.Substring(go.name.LastIndexOf("_") + 1);
-        var str = "Level_Makeup/eyeshadowpopup/eyelash/eyelash_" + temp + ".png";
+        var eyelashName = go.name.Substring(go.name.LastIndexOf("_") + 1);
+        var texPath = "Level_Makeup/eyeshadowpopup/eyelash/eyelash_" + eyelashName + ".png";
 
-        StartCoroutine(LoadSpriteAndReplace(str, eyelash));
+        StartCoroutine(LoadSpriteAndReplace(texPath, eyelash));
         GamePageManager.gamePageInstance.SetSounds("Common/perfect", "Common/stunning", "Common/nice", "Common/amazing");
         GamePageManager.gamePageInstance.PlayRandomSound();
     }
