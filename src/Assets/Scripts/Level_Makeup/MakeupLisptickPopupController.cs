@@ -226,8 +226,8 @@ public class MakeupLisptickPopupController : BasePopUp {
             drager.OnEndDragAction += (obj) => {
                 obj.transform.localScale = Vector3.one * 0.5f;
 
-                Collider2D[] temps = Physics2D.OverlapPointAll (obj.transform.position, 1 << LayerMask.NameToLayer("UI"));
-                if (temps == null || temps.Length == 0) {
+                Collider2D[] cols = Physics2D.OverlapPointAll (obj.transform.position, 1 << LayerMask.NameToLayer("UI"));
+                if (cols == null || cols.Length == 0) {
                     var temp = obj.transform;
                     Destroy (obj);
                     temp.DOScale (Vector3.zero, 0.5f)
@@ -236,8 +236,8 @@ public class MakeupLisptickPopupController : BasePopUp {
                 }
             };
             drager.OnDragAction += (obj) => {
-                Collider2D[] temps = Physics2D.OverlapPointAll (obj.transform.position, 1 << LayerMask.NameToLayer ("UI"));
-                if (temps == null || temps.Length == 0) {
+                Collider2D[] cols = Physics2D.OverlapPointAll (obj.transform.position, 1 << LayerMask.NameToLayer ("UI"));
+                if (cols == null || cols.Length == 0) {
                     float value = Mathf.Sin (Time.frameCount) * 0.1f;
                     drager.transform.localScale += new Vector3 (value, value, 0f);
                 } else {
