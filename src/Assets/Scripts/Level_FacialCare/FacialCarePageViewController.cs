@@ -325,14 +325,14 @@ public class FacialCarePageViewController : BaseView
     {
         tool.OnTweenOverAction -= OnTool6Back;
         tool.OnTweenOverAction += OnTool6Back;
-        ((Transform)tool.dragTarget).Find("juice_s").gameObject.SetActive(false);
-        ((Transform)tool.dragTarget).Find("juice_b").gameObject.SetActive(true);
+        tool.dragTarget.Find("juice_s").gameObject.SetActive(false);
+        tool.dragTarget.Find("juice_b").gameObject.SetActive(true);
     }
 
     private void OnTool6Back(UGUIDrag drager)
     {
-        ((Transform)drager.dragTarget).Find("juice_s").gameObject.SetActive(true);
-        ((Transform)drager.dragTarget).Find("juice_b").gameObject.SetActive(false);
+        drager.dragTarget.Find("juice_s").gameObject.SetActive(true);
+        drager.dragTarget.Find("juice_b").gameObject.SetActive(false);
     }
 
     public void OnTool6Hover(CollisionTriggerTool tool)
@@ -363,7 +363,7 @@ public class FacialCarePageViewController : BaseView
         tool.drager.BackPosition();
         tool.SetDragEnable(true);
         tool.enabled = true;
-        ((Transform)tool.drager.dragTarget).transform.Find("juice_b").gameObject.SetActive(false);
+        tool.drager.dragTarget.transform.Find("juice_b").gameObject.SetActive(false);
 
         FacialCarePageManager.Instance.uiController.SetCupEmpty();
 
