@@ -50,13 +50,11 @@ namespace Spine
     {
         public object RendererObject;
         public string Path;
-        public float X, y, Rotation, ScaleX = 1, ScaleY = 1, Width, Height;
+        public float X, Y, Rotation, ScaleX = 1, ScaleY = 1, Width, Height;
         public float[] offset = new float[8];
         public float[] uvs = new float[8];
 
         public RegionAttachment(string name) : base(name) { }
-
-        public float Y { get { return y; } set { y = value; } }
 
         /// <summary>The corners' places (bottom-left, top-left, top-right, bottom-right, x then y) from the size, scale, rotation and
         /// position, as Spine computes them.</summary>
@@ -69,7 +67,7 @@ namespace Spine
             for (int i = 0; i < 8; i += 2)
             {
                 offset[i] = c[i] * cos - c[i + 1] * sin + X;
-                offset[i + 1] = c[i] * sin + c[i + 1] * cos + y;
+                offset[i + 1] = c[i] * sin + c[i + 1] * cos + Y;
             }
         }
 
@@ -86,7 +84,7 @@ namespace Spine
         public string Path;
         public int[] Bones;
         public int[] Edges;
-        public int[] triangles;
+        public int[] Triangles;
         public float[] Vertices;
         public int WorldVerticesLength, HullLength;
         public bool RegionRotate;
@@ -95,8 +93,6 @@ namespace Spine
         public float[] UVs;
 
         public MeshAttachment(string name) : base(name) { }
-
-        public int[] Triangles { get { return triangles; } set { triangles = value; } }
 
         /// <summary>Maps the mesh's region coordinates into the region's place on its page.</summary>
         public void UpdateUVs()

@@ -73,7 +73,7 @@ public class PartyDecoaStoryController : BaseView
 		newRegion.Height = texture.height;
 		newRegion.Path = region.Path;
 		newRegion.X = region.X;
-		newRegion.y = region.Y;
+		newRegion.Y = region.Y;
 		newRegion.Rotation = -35.5f;
 		newRegion.ScaleX = region.ScaleX;
 		newRegion.ScaleY = region.ScaleY;
@@ -103,7 +103,7 @@ public class PartyDecoaStoryController : BaseView
 		newMesh.Path = mesh.Path;
 		newMesh.Bones = mesh.Bones;
 		newMesh.Edges = mesh.Edges;
-		newMesh.Triangles = mesh.triangles;
+		newMesh.Triangles = mesh.Triangles;
 		newMesh.Vertices = mesh.Vertices;
 		newMesh.WorldVerticesLength = mesh.WorldVerticesLength;
 		newMesh.HullLength = mesh.HullLength;
