@@ -13,7 +13,7 @@ public class MakeupGameViewController : BaseView
     public AudioClip bgm;
     public Transform m_MainRole;
 
-    public Bone2D.Armature m_MainRoleArmature;
+    public DragonBones.Armature m_MainRoleArmature;
 
     [Header("眼睛部分")]
     public SpriteRenderer m_LeftEyeShadow;
