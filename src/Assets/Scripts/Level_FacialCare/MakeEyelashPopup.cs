@@ -60,8 +60,8 @@ public class MakeEyelashPopup : BasePopUp
 
     public void ChangeEyelash(GameObject go)
     {
-        var temp = go.name.Substring(go.name.LastIndexOf("_") + 1);
-        string spritePath = "Level_Makeup/eyeshadowpopup/eyelash/eyelash_" + temp + ".png";
+        var eyelashName = go.name.Substring(go.name.LastIndexOf("_") + 1);
+        string spritePath = "Level_Makeup/eyeshadowpopup/eyelash/eyelash_" + eyelashName + ".png";
         StartCoroutine(LoadSpriteAndReplace(spritePath, eyelash, null));
         GamePageManager.gamePageInstance.SetSounds(new string[] { "Common/good_job", "Common/perfect", "Common/great", "Common/sparkling" });
         GamePageManager.gamePageInstance.PlayRandomSound();

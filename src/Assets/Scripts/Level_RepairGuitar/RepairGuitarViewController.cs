@@ -67,18 +67,18 @@ public class RepairGuitarViewController : BaseView
     /// </summary>
     public void OnHoverTear(CollisionTriggerTool tool)
     {
-        SpriteRenderer sr = tool.currentCollider.GetComponent<SpriteRenderer>();
+        SpriteRenderer spriteRenderer = tool.currentCollider.GetComponent<SpriteRenderer>();
 
-        Color color = sr.color;
+        Color color = spriteRenderer.color;
         color.a -= 0.01f;
-        sr.color = color;
+        spriteRenderer.color = color;
         if(color.a <0.1f)
         {
             RepairGuitarPageManager.Instance.togetherParticle.transform.position =tool.currentCollider.transform.position;
             RepairGuitarPageManager.Instance.togetherParticle.Play();
            AudioManager.Instance.PlaySoundEffect("UI/shiny");
             m_TearCount++;
-            Destroy(sr.gameObject);
+            Destroy(spriteRenderer.gameObject);
 
             if(m_TearCount ==2)
             {
@@ -90,18 +90,18 @@ public class RepairGuitarViewController : BaseView
 
     public void OnHoverWater(CollisionTriggerTool tool)
     {
-        SpriteRenderer sr = tool.currentCollider.GetComponent<SpriteRenderer>();
+        SpriteRenderer spriteRenderer = tool.currentCollider.GetComponent<SpriteRenderer>();
 
-        Color color = sr.color;
+        Color color = spriteRenderer.color;
         color.a -= 0.01f;
-        sr.color = color;
+        spriteRenderer.color = color;
         if(color.a <0.1f)
         {
             RepairGuitarPageManager.Instance.togetherParticle.transform.position = (tool.currentCollider.transform.position);
             RepairGuitarPageManager.Instance.togetherParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
             m_WaterCount++;
-            Destroy( sr.gameObject);
+            Destroy( spriteRenderer.gameObject);
 
             if(m_WaterCount ==2)
             {
