@@ -273,7 +273,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Rad2Deg = 57.29578f;
+        public const float Rad2Deg = 360f / ((float)Math.PI * 2);
 
         public static float Abs(float f) => Math.Abs(f);
         public static float Sin(float f) => (float)Math.Sin(f);

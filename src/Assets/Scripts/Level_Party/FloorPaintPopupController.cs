@@ -158,7 +158,7 @@ public class FloorPaintPopupController : BasePopUp
                 {
                     preRadian = nowRadian;
                 }
-                m_SelectedSticker.transform.Rotate(0, 0, 57.2957764f * (nowRadian - preRadian));
+                m_SelectedSticker.transform.Rotate(0, 0, Mathf.Rad2Deg * (nowRadian - preRadian));
                 preRadian = nowRadian;
                 isTwoFinger = true;
             }
