@@ -128,20 +128,20 @@ public class FloorPaintPopupController : BasePopUp
             {
                 Touch oneFingerTouch = Input.touches[0];
                 Touch twoFingerTouch = Input.touches[1];
-                float nowDistance = (oneFingerTouch.position.x - twoFingerTouch.position.x);
+                float distanceX = (oneFingerTouch.position.x - twoFingerTouch.position.x);
 
-                float sumK = (oneFingerTouch.position.y - twoFingerTouch.position.y);
+                float distanceY = (oneFingerTouch.position.y - twoFingerTouch.position.y);
 
-                float distence = Mathf.Sqrt(nowDistance*nowDistance + sumK*sumK);
+                float distence = Mathf.Sqrt(distanceX*distanceX + distanceY*distanceY);
 
-                float tempf;
+                float scaleStep;
                 if (isTwoFinger == false)
                 {                    
                     lastDistance = distence;
                 }
 
-                tempf = (distence - lastDistance) * 1f;
-                m_SelectedSticker.transform.localScale = m_SelectedSticker.transform.localScale + new Vector3(tempf, tempf, 0);
+                scaleStep = (distence - lastDistance) * 1f;
+                m_SelectedSticker.transform.localScale = m_SelectedSticker.transform.localScale + new Vector3(scaleStep, scaleStep, 0);
                 if (m_SelectedSticker.transform.localScale.x < 70f)
                 {
                     m_SelectedSticker.transform.localScale = new Vector3(70f, 70f, 1);
@@ -215,8 +215,8 @@ public class FloorPaintPopupController : BasePopUp
                 var result = Physics2D.OverlapPointAll(obj.transform.position, (1 << LayerMask.NameToLayer("UI")));
                 if (result == null || result.Length == 0)
                 {
-                    float tempf = Mathf.Sin(Time.frameCount) * 0.1f;
-                    drager.transform.localScale += new Vector3(tempf, tempf, 0);
+                    float factor = Mathf.Sin(Time.frameCount) * 0.1f;
+                    drager.transform.localScale += new Vector3(factor, factor, 0);
                 }
                 else
                 {
