@@ -329,7 +329,7 @@ public class FloorPaintPopupController : BasePopUp
 
     public override void Close()
     {
-        int aa = QualitySettings.antiAliasing;
+        int cachedAntiAliasing = QualitySettings.antiAliasing;
         QualitySettings.antiAliasing = 0;
         RenderTexture rtex = new RenderTexture(Screen.width, Screen.height, 0);
         Graphics.SetRenderTarget(rtex); 
@@ -359,7 +359,7 @@ public class FloorPaintPopupController : BasePopUp
         Destroy(rtex);
         Destroy(screenShotCamera.gameObject);
 
-        QualitySettings.antiAliasing = aa;
+        QualitySettings.antiAliasing = cachedAntiAliasing;
         base.Close();
     }
 
